@@ -28,7 +28,7 @@ public class distortImpact_script : MonoBehaviour {
         }
 	}
 
-    void playImpact(int i)
+    void playImpact(float i)
     {
         float f = (float)i;
         if(f > 110f)

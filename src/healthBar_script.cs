@@ -38,7 +38,7 @@ public class healthBar_script : MonoBehaviour {
 
 		playerDead = false;
 
-		sceneData.playerHealth = PlayerPrefs.GetInt ("player_health");
+		sceneData.playerHealth = health;
 	}
 
 	void Update () {

@@ -20,7 +20,7 @@ public class life_script : MonoBehaviour {
         if (coll.gameObject.name == "Player")
         {
             coll.gameObject.GetComponent<player_move_script>().setHealth(10,0,Vector3.zero,false);
-            coll.gameObject.transform.GetChild(0).SendMessage("damageMaterialBright", 10);
+            coll.gameObject.transform.GetChild(0).SendMessage("damageMaterialBright", 10f);
             audioSource.Play();
             // Parts are removed instead of the object so the pickup sound keeps playing; removing
             // the collider stops repeat pickups.

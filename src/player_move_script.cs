@@ -2482,7 +2482,7 @@ public class player_move_script : MonoBehaviour {
 			
 			if(sceneData.playerHasCrossedScreen){
 				if(gravity != 0){
-					smokeEmitter.SendMessage("SetIntensity", 130);
+					smokeEmitter.SendMessage("SetIntensity", 130f);
 				}	
 			} else {
 				if(gravity != 0){
