@@ -97,7 +97,7 @@ public static class Scenes
         bool boss = build == 1 || build == 7;
         int waypoints = build == 7 ? 10 : 3;
 
-        Floor("floor_C", -24, 6, -4, 28);
+        Floor("floor_C", -24, 6, -4, build == 1 ? 140 : 28);
         Floor("floor_B", -24, 6, -32, -14);
         Floor("floor_E", 18, 24, -32, 28);
 
@@ -410,7 +410,7 @@ public static class Scenes
 
     static void Boss(int build)
     {
-        GameObject boss = Obj("boss", null, build == 1 ? new Vector3(0, 2, 30) : new Vector3(0, 2, 22));
+        GameObject boss = Obj("boss", null, build == 1 ? new Vector3(0, 2, 110) : new Vector3(0, 2, 22));
         Box(boss, new Vector3(4, 4, 4));
         Add<AudioSource>(boss);
         Animator anim = Add<Animator>(boss);
