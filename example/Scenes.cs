@@ -292,7 +292,8 @@ public static class Scenes
     static GameObject DashSmoke()
     {
         GameObject g = Effect("dashSmoke");
-        Add<dashSmoke_script>(g);
+        // Inspector direction: the socle spawns the puff pitched 90 degrees, which turns local z downward.
+        Add<dashSmoke_script>(g).dir = Vector3.forward;
         return g;
     }
 
@@ -654,9 +655,10 @@ public static class Scenes
         for (int i = 0; i < 2; i++)
         {
             GameObject b = Obj("butterfly_" + i, master.transform, new Vector3(i * 2, 0, 0));
-            Add<MeshRenderer>(b);
             Add<AudioSource>(b);
-            Add<Animator>(Obj("wings", b.transform));
+            GameObject wings = Obj("wings", b.transform);
+            Add<Animator>(wings);
+            Add<MeshRenderer>(wings);
             Add<butterfly_script>(b).audioClips = Clips(3);
         }
         Add<ButterFly_Master_Script>(master);
@@ -730,6 +732,7 @@ public static class Scenes
         GameObject rocks = Obj("Rocks_front", null, new Vector3(-20, 2, -30));
         Add<foreGround_parallax_script>(rocks);
         Add<foreGround_parallax_script>(Obj("Grass_front", null, new Vector3(20, 2, -30)));
+        Floor("rock_front", -10, -8, -36, -34, 13, 3);
         GameObject shining = Obj("ShiningParticles");
         for (int i = 0; i < 2; i++)
         {
