@@ -143,7 +143,7 @@ public static class Scenes
         if (boss) Boss(build);
         if (build == 0) Menu();
         if (build == 2) { SwordPickup(new Vector3(-18, 0, 20)); PushBox(new Vector3(-4, 1, 20)); Glyph(new Vector3(-20, 0, 2), "follow the light"); Decor(); }
-        if (build == 3) Targettable(new Vector3(-6, 0, 14));
+        if (build == 3) { Targettable(new Vector3(-6, 0, 14)); SwordSwitch(new Vector3(-18, 1, 10), Targettable(new Vector3(-18, 0, 22), "Socle CameraTargettable (2)")); }
         if (build == 4) { Spikes(new Vector3(-2, 0, 4)); Life(new Vector3(-20, 1, 16)); LifeBeam(new Vector3(-20, 0, 0)); Butterflies(new Vector3(-6, 1, 24)); }
         if (build == 5) { Birds(1, new Vector3(-10, 4, 24)); Fences(new Vector3(-2, 0, -8)); Rosace(new Vector3(0, 0, 0)); Switch(0, new Vector3(-15, 0, 20)); }
         if (build == 6) LightBeamCube(new Vector3(-8, 20, 24));
@@ -178,7 +178,7 @@ public static class Scenes
         Obj("armL", b6);
         Obj("arm_3", b6);
         Obj("arm_4", b6);
-        Obj("handR", b6, new Vector3(0, 0.5f, 0));
+        Obj("handR", b6, new Vector3(0, -0.7f, 0));
         Obj("hand", b6.GetChild(5));
         Obj("head", b6);
         Obj("hair", b6.GetChild(6));
@@ -197,17 +197,23 @@ public static class Scenes
         Add<MeshRenderer>(fake);
         Add<fakeGrab_script>(fake);
 
-        GameObject sword = Obj("sword", model.transform, new Vector3(0, 0, -1.5f), 17);
-        Box(sword, new Vector3(0.6f, 1, 2.5f), true);
+        GameObject sword = Obj("sword", model.transform, new Vector3(0, -0.5f, -1.5f), 17);
+        Box(sword, new Vector3(2.5f, 1.5f, 2.5f), true);
         Add<AudioSource>(sword);
         Add<swordHand_script>(sword).sounds = Clips(4);
         Obj("backSword", model.transform);
-        Obj("bow", model.transform);
+        GameObject bow = Obj("bow", model.transform);
+        LineRenderer bowString = Add<LineRenderer>(bow);
+        bowString.positionCount = 3;
+        bowString.useWorldSpace = false;
+        Obj("stringMiddle", bow.transform, new Vector3(0, 0, 0.3f));
+        Add<bowString_script>(bow);
         Obj("backBow", model.transform);
 
         var move = Add<player_move_script>(p);
         move.outOfScreenSounds = Clips(2);
         move.runSmoke = RunSmoke();
+        move.hasSword = build >= 3;
         move.hasBow = build >= 3;
         var hl = Add<HighlighterSpectrum>(p);
         hl.color = Color.black;
@@ -301,7 +307,7 @@ public static class Scenes
         GameObject g = Effect("arrowPrefab");
         Rigidbody rb = Add<Rigidbody>(g);
         rb.useGravity = false;
-        rb.mass = 100;
+        rb.mass = 5;
         Box(g, new Vector3(0.3f, 0.3f, 2));
         Add<AudioSource>(g);
         GameObject trace = Host.Prefab("traceParticle");
@@ -571,9 +577,9 @@ public static class Scenes
         return sword;
     }
 
-    public static GameObject Targettable(Vector3 pos)
+    public static GameObject Targettable(Vector3 pos, string name = "Socle CameraTargettable (1)")
     {
-        GameObject socle = Obj("Socle CameraTargettable (1)", null, pos, 23);
+        GameObject socle = Obj(name, null, pos, 23);
         socle.tag = "cameraTargettable";
         Box(socle, new Vector3(2, 4, 2));
         Add<AudioSource>(socle);
@@ -581,6 +587,16 @@ public static class Scenes
         Obj("stillPart", socle.transform);
         Add<turnOnCameraTargettableSocle>(socle).smoke = DashSmoke();
         return socle;
+    }
+
+    // A stone that raises its pedestals when the sword hits it.
+    public static GameObject SwordSwitch(Vector3 pos, params GameObject[] targets)
+    {
+        GameObject stone = Obj("swordSwitch", null, pos, 23);
+        Box(stone, new Vector3(2, 2, 2));
+        Add<MeshRenderer>(stone);
+        Add<activateOtherCameraTargettable_script>(stone).cameraTargettable = targets;
+        return stone;
     }
 
     public static GameObject PushBox(Vector3 pos)
