@@ -95,7 +95,7 @@ public static class Scenes
     static void Level(int build)
     {
         bool boss = build == 1 || build == 7;
-        int waypoints = build == 7 ? 10 : 3;
+        int waypoints = build == 7 ? 10 : build == 2 ? 4 : 3;
 
         Floor("floor_C", -24, 6, -4, build == 1 ? 140 : 28);
         Floor("floor_B", -24, 6, -32, -14);
@@ -143,7 +143,7 @@ public static class Scenes
         if (boss) Boss(build);
         if (build == 0) Menu();
         if (build == 2) { SwordPickup(new Vector3(-18, 0, 20)); PushBox(new Vector3(-4, 1, 20)); Glyph(new Vector3(-20, 0, 2), "follow the light"); Decor(); }
-        if (build == 3) Targettable(new Vector3(-6, 0, 14));
+        if (build == 3) { Targettable(new Vector3(-6, 0, 14)); Birds(1, new Vector3(-10, 4, 24)); }
         if (build == 4) { Spikes(new Vector3(-2, 0, 4)); Life(new Vector3(-20, 1, 16)); LifeBeam(new Vector3(-20, 0, 0)); Butterflies(new Vector3(-6, 1, 24)); }
         if (build == 5) { Birds(1, new Vector3(-10, 4, 24)); Fences(new Vector3(-2, 0, -8)); Rosace(new Vector3(0, 0, 0)); Switch(0, new Vector3(-15, 0, 20)); }
         if (build == 6) LightBeamCube(new Vector3(-8, 20, 24));
