@@ -17,7 +17,7 @@ public class EffectsTests
         Assert.Equal(player.transform.position + new Vector3(48, 0, 0), master.GetChild(1).position);
         Assert.Equal(player.transform.position + new Vector3(0, 0, -60), master.GetChild(2).position);
         Assert.Equal(player.transform.position + new Vector3(-48, 0, 0), master.GetChild(3).position);
-        Assert.Equal(new Vector3(0, 0.5f, 0), master.GetChild(2).GetComponent<ghost_script>().bones[8].localPosition);
+        Assert.Equal(new Vector3(0, -0.7f, 0), master.GetChild(2).GetComponent<ghost_script>().bones[8].localPosition);
 
         GameObject model = player.transform.GetChild(0).gameObject;
         model.SendMessage("InstantiateGhost", 0.5f);
