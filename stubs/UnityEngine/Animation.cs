@@ -71,15 +71,24 @@ namespace UnityEngine
 
         void Enter(string s, float t) { state = s; time = t; Fire(-1, t); }
 
-        // Sends the clip events between two times of the current state, as the clip would.
+        // Sends the clip events between two times of the current state, as the clip would; a state with no next state loops its clip, so its events come again each loop.
         void Fire(float from, float to)
         {
             if (controller == null || !controller.states.TryGetValue(state, out AnimatorController.State st)) return;
+            float loop = st.next == null ? st.length : 0;
             foreach (AnimatorController.Event e in st.events.ToList())
-                if (e.time > from && e.time <= to && (e.param == null || Holds(e.param, e.value)) && gameObject.activeInHierarchy)
+            {
+                float t = e.time;
+                if (loop > 0 && from > t) t += Mathf.Floor((from - t) / loop + 1) * loop;
+                for (; t <= to; t += loop)
                 {
-                    if (e.arg == null) gameObject.SendMessage(e.method); else gameObject.SendMessage(e.method, e.arg);
+                    if (t > from && (e.param == null || Holds(e.param, e.value)) && gameObject.activeInHierarchy)
+                    {
+                        if (e.arg == null) gameObject.SendMessage(e.method); else gameObject.SendMessage(e.method, e.arg);
+                    }
+                    if (loop <= 0) break;
                 }
+            }
         }
 
         void Advance(float dt)
