@@ -252,6 +252,7 @@ public static class Scenes
             for (int i = 0; i < 3; i++)
                 c.transitions.Add(new AnimatorController.Transition { from = s, to = new[] { "player_idle", "player_walking", "player_running" }[i], param = "state", value = i });
         c.transitions.Add(new AnimatorController.Transition { from = "player_bowBended", to = "player_firingBow", param = "fireArrow", value = true });
+        c.transitions.Add(new AnimatorController.Transition { from = "player_grab", to = "player_idle", param = "isGrabbing", value = false });
         foreach (string s in c.states.Keys)
             if (s != "player_dying" && s != "player_dead")
                 c.transitions.Insert(0, new AnimatorController.Transition { from = s, to = "player_dying", param = "isDead", value = true });
