@@ -18,6 +18,7 @@ public class GrabTests
         Play.Input(30);
         Play.Input(2, 0, 0, "yButton");
         Assert.True(Grabbing(player));
+        Assert.Equal("player_grab", Play.State(player));
         Assert.Same(player.transform, box.transform.parent);
         GameObject fake = FakeGrab(player);
         Assert.True(fake.activeSelf);
@@ -30,6 +31,7 @@ public class GrabTests
 
         Play.Input(2);
         Assert.False(Grabbing(player));
+        Assert.NotEqual("player_grab", Play.State(player));
         Assert.Null(box.transform.parent);
         Assert.False(fake.activeSelf);
     }
