@@ -7,7 +7,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int fullPathHash { get; internal set; }
-        public float normalizedTime { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -49,8 +48,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             string s = state ?? controller?.entry ?? "";
-            float len = Length(s);
-            return new AnimatorStateInfo { fullPathHash = StringToHash("BaseLayer." + s), normalizedTime = len > 0 ? time / len : 0 };
+            return new AnimatorStateInfo { fullPathHash = StringToHash("BaseLayer." + s) };
         }
 
         float Length(string s) { return controller != null && controller.states.TryGetValue(s, out AnimatorController.State st) ? st.length : 0; }

@@ -16,14 +16,12 @@ namespace UnityEngine
         internal static readonly List<Timer> invokes = new List<Timer>();
         internal static readonly List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
         internal static readonly List<string> logs = new List<string>();
-        internal static bool loading, inFixed, echo;
+        internal static bool loading, inFixed;
         static readonly Dictionary<string, MethodInfo[]> methodCache = new Dictionary<string, MethodInfo[]>();
 
         internal static void Log(string kind, object message)
         {
-            string line = (kind == "Log" ? "" : kind + ": ") + message;
-            logs.Add(line);
-            if (echo) Console.WriteLine(line);
+            logs.Add((kind == "Log" ? "" : kind + ": ") + message);
         }
 
         // Methods of that name on the type and its bases (any access), most derived first, overrides once.

@@ -8,7 +8,6 @@ namespace UnityEngine
     public static class Host
     {
         public static IReadOnlyList<string> Logs { get { return Engine.logs; } }
-        public static bool EchoLogs { get { return Engine.echo; } set { Engine.echo = value; } }
 
         // Forgets every scene object, timer, input, saved pref and clock, as a fresh start of the player.
         public static void Reset()
