@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): box physics with no solver (colliders as axis-aligned boxes, ray casts, trigger and collision events).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -192,15 +193,22 @@ namespace UnityEngine
                 rb.transform.position += rb.velocity * dt;
             }
             List<Collider> all = Live().ToList();
-            var now = new Dictionary<(Collider, Collider), bool>();
+            Rigidbody[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
+            Bounds[] boxes = all.Select(c => c.bounds).ToArray();
+            // Only pairs where one side has a body can touch: each is visited once, in list order.
+            var pairs = new List<(int, int)>();
             for (int i = 0; i < all.Count; i++)
-                for (int j = i + 1; j < all.Count; j++)
-                {
-                    Collider a = all[i], b = all[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if ((ra == null && rb == null) || ra == rb || ignored.Contains((a, b))) continue;
-                    if (Overlap(a.bounds, b.bounds)) now[(a, b)] = a.isTrigger || b.isTrigger;
-                }
+                if (bodies[i] != null)
+                    for (int j = 0; j < all.Count; j++)
+                        if (j != i && (bodies[j] == null || j > i) && bodies[j] != bodies[i] && Overlap(boxes[i], boxes[j]))
+                            pairs.Add((Math.Min(i, j), Math.Max(i, j)));
+            pairs.Sort();
+            var now = new Dictionary<(Collider, Collider), bool>();
+            foreach (var (i, j) in pairs)
+            {
+                Collider a = all[i], b = all[j];
+                if (!ignored.Contains((a, b))) now[(a, b)] = a.isTrigger || b.isTrigger;
+            }
             var live = new HashSet<Collider>(all);
             foreach (var p in touching)
                 if ((!now.TryGetValue(p.Key, out bool trig) || trig != p.Value) && live.Contains(p.Key.Item1) && live.Contains(p.Key.Item2) && !ignored.Contains(p.Key))
