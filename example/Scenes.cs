@@ -209,6 +209,7 @@ public static class Scenes
         move.outOfScreenSounds = Clips(2);
         move.runSmoke = RunSmoke();
         move.hasBow = build >= 3;
+        move.hasSword = build == 1 || build >= 3;
         var hl = Add<HighlighterSpectrum>(p);
         hl.color = Color.black;
         return p;
@@ -423,8 +424,8 @@ public static class Scenes
         GameObject arms = Obj("arms", boss.transform);
         foreach (float x in new[] { -3f, 3f })
         {
-            GameObject arm = Obj("arm", arms.transform, new Vector3(x, 0, 2));
-            Box(arm, new Vector3(1.5f, 2, 3), true);
+            GameObject arm = Obj("arm", arms.transform, new Vector3(x, 0, 1.5f));
+            Box(arm, new Vector3(1.5f, 2, 1.5f), true);
             var a = Add<Boss_Arm_script>(arm);
             a.damageValue = 20;
             a.recoilValue = 30;
@@ -463,7 +464,8 @@ public static class Scenes
         GameObject cube = Obj("Cube_Cursing");
         var cc = new AnimatorController { entry = "Cube_idle" };
         cc.states["Cube_idle"] = new AnimatorController.State();
-        cc.states["Cube_cursing"] = new AnimatorController.State { length = 3, next = "Cube_idle" };
+        cc.states["Cube_cursing"] = new AnimatorController.State { length = 3, next = "Cube_cursed" };
+        cc.states["Cube_cursed"] = new AnimatorController.State();
         cc.states["Cube_cursing"].events.Add(new AnimatorController.Event { time = 1, method = "shake", arg = 0.5f });
         cc.states["Cube_cursing"].events.Add(new AnimatorController.Event { time = 2.5f, method = "playerDown" });
         cc.transitions.Add(new AnimatorController.Transition { from = "Cube_idle", to = "Cube_cursing", param = "Triggered", value = true });
@@ -509,6 +511,8 @@ public static class Scenes
         ev("Boss_dying", 0, "playDyingSound", null);
         ev("Boss_dying", 0.5f, "shake", null);
         ev("Boss_dying", 2.5f, "shake", null);
+        ev("Boss_dying", 2.9f, "removeHighlighter", null);
+        ev("Boss_weak_idle", 0, "playWeakIdleSound", null);
         ev("Boss_cursingPlayer", 1, "triggerCursingCube", null);
         ev("Boss_cursingPlayer", 2, "turnOnDeadPlayerParticle", null);
         ev("Boss_cursingPlayer", 5, "disappear", null);
@@ -517,6 +521,7 @@ public static class Scenes
         c.transitions.Add(new AnimatorController.Transition { from = "Boss_idle", to = "Boss_searching", param = "state", value = 1 });
         c.transitions.Add(new AnimatorController.Transition { from = "Boss_searching", to = "Boss_idle", param = "state", value = 0 });
         c.transitions.Add(new AnimatorController.Transition { from = "Boss_idle", to = "Boss_preRush", param = "state", value = 2 });
+        c.transitions.Add(new AnimatorController.Transition { from = "Boss_idle", to = "Boss_weak_idle", param = "fightStep", value = 1 });
         foreach (string s in c.states.Keys)
             if (s != "Boss_dying" && s != "Boss_dead")
                 c.transitions.Insert(0, new AnimatorController.Transition { from = s, to = "Boss_dying", param = "isDead", value = true });
