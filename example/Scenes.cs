@@ -213,7 +213,6 @@ public static class Scenes
         var move = Add<player_move_script>(p);
         move.outOfScreenSounds = Clips(2);
         move.runSmoke = RunSmoke();
-        move.hasSword = build >= 3;
         move.hasBow = build >= 3;
         move.hasSword = build == 1 || build >= 3;
         var hl = Add<HighlighterSpectrum>(p);
