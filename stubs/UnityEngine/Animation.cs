@@ -173,13 +173,12 @@ namespace UnityEngine
         internal SkinnedMeshRenderer skinnedMeshRenderer;
 
         public bool isPlaying { get; private set; }
-        public int emitted { get; private set; }
         public EmissionModule emission { get { return new EmissionModule { ps = this }; } }
         public MainModule main { get { return new MainModule { ps = this }; } }
         public ShapeModule shape { get { return new ShapeModule { ps = this }; } }
 
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Emit(int count) { emitted += count; }
+        public void Emit(int count) { }
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         internal static HashSet<string> held = new HashSet<string>(), last = new HashSet<string>(), next = new HashSet<string>();
-        internal static string[] joysticks = new string[0];
 
         internal static void NextFrame() { last = held; held = new HashSet<string>(next); }
 
@@ -31,7 +30,7 @@ namespace UnityEngine
         public static bool GetButtonDown(string buttonName) { return held.Contains(buttonName) && !last.Contains(buttonName); }
         public static bool GetButtonUp(string buttonName) { return !held.Contains(buttonName) && last.Contains(buttonName); }
         public static bool GetKeyDown(KeyCode key) { return GetButtonDown(key.ToString()); }
-        public static string[] GetJoystickNames() { return joysticks; }
+        public static string[] GetJoystickNames() { return new string[0]; }
     }
 
     public static class PlayerPrefs
