@@ -9,10 +9,11 @@ namespace UnityEngine
     {
         public static IReadOnlyList<string> Logs { get { return Engine.logs; } }
 
-        // Forgets every scene object, timer, input, saved pref and clock, as a fresh start of the player.
+        // Forgets every scene object, timer, input, saved pref, physics setting and clock, as a fresh start of the player.
         public static void Reset()
         {
             Engine.Clear();
+            Physics.ignoredLayers.Clear();
             Engine.logs.Clear();
             SceneManager.buildList.Clear();
             SceneManager.active = new Scene();

@@ -32,8 +32,14 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 s = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(center), new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)));
+                // The world box around the turned box: half extents |R| x half size x scale.
+                Vector3 s = transform.lossyScale, h = new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)) * 0.5f;
+                Quaternion r = transform.rotation;
+                Vector3 x = r * Vector3.right, y = r * Vector3.up, z = r * Vector3.forward;
+                return new Bounds(transform.TransformPoint(center), 2 * new Vector3(
+                    Mathf.Abs(x.x) * h.x + Mathf.Abs(y.x) * h.y + Mathf.Abs(z.x) * h.z,
+                    Mathf.Abs(x.y) * h.x + Mathf.Abs(y.y) * h.y + Mathf.Abs(z.y) * h.z,
+                    Mathf.Abs(x.z) * h.x + Mathf.Abs(y.z) * h.y + Mathf.Abs(z.z) * h.z));
             }
         }
     }
@@ -93,12 +99,20 @@ namespace UnityEngine
         const float contactOffset = 0.01f;
         static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
         static readonly Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>();
+        internal static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
         {
             if (collider1 == null || collider2 == null) return;
             if (ignore) { ignored.Add((collider1, collider2)); ignored.Add((collider2, collider1)); }
             else { ignored.Remove((collider1, collider2)); ignored.Remove((collider2, collider1)); }
+        }
+
+        // Layers the project's physics settings keep apart: their pairs get no trigger or collision events.
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignoredLayers.Add((layer1, layer2)); ignoredLayers.Add((layer2, layer1)); }
+            else { ignoredLayers.Remove((layer1, layer2)); ignoredLayers.Remove((layer2, layer1)); }
         }
 
         static IEnumerable<Collider> Live()
@@ -207,7 +221,7 @@ namespace UnityEngine
             foreach (var (i, j) in pairs)
             {
                 Collider a = all[i], b = all[j];
-                if (!ignored.Contains((a, b))) now[(a, b)] = a.isTrigger || b.isTrigger;
+                if (!ignored.Contains((a, b)) && !ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) now[(a, b)] = a.isTrigger || b.isTrigger;
             }
             var live = new HashSet<Collider>(all);
             foreach (var p in touching)
