@@ -22,6 +22,8 @@ public static class Scenes
     {
         Host.Reset();
         Host.SetScreen(1280, 800);
+        // The project's physics settings: the sword and the camera's trigger are kept apart.
+        Physics.IgnoreLayerCollision(17, 29);
         foreach (FieldInfo f in typeof(sceneData).GetFields(BindingFlags.Public | BindingFlags.Static))
             f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
         sceneData.music = true;
@@ -377,8 +379,9 @@ public static class Scenes
         cam.transform.rotation = Quaternion.Euler(30, 0, 0);
         Camera c = Add<Camera>(cam);
         c.orthographicSize = 15;
-        BoxCollider trigger = Box(cam, new Vector3(48, 30, 60), true);
-        trigger.center = cam.transform.InverseTransformPoint(new Vector3(0, 0, -2.4f));
+        // Turned with the camera, the trigger's world box is 48 x 35.2 x 60: the screen's ground, z -32.4 to 27.6, from y -15 up.
+        BoxCollider trigger = Box(cam, new Vector3(48, 1, 68.7047f), true);
+        trigger.center = cam.transform.InverseTransformPoint(new Vector3(0, 2.609f, -2.4f));
         Add<Rigidbody>(cam).isKinematic = true;
         Add<AudioSource>(cam);
         Add<LetterBoxing>(cam);
