@@ -34,6 +34,21 @@ public class BowTests
     }
 
     [Fact]
+    public void AnArrowPassingBesideAPedestalFliesOn()
+    {
+        GameObject player = Play.Level(3, 220);
+        player.transform.position = new Vector3(-12, 1.38f, 16);
+        Play.Input(3, 1, 0);
+        Play.Input(30);
+        Play.Input(40, 0, 0, "bButton");
+        Play.Input(20);
+        Rigidbody arrow = GameObject.Find("arrow").GetComponent<Rigidbody>();
+        Assert.True(arrow.transform.position.x > -4);
+        Assert.False(arrow.isKinematic);
+        Assert.NotSame(GameObject.Find("Socle CameraTargettable (1)").transform, Camera.main.GetComponent<cameraFollow_script>().target);
+    }
+
+    [Fact]
     public void ReleasedEarlyTheBowIsPutAwayAndDrawingClampsAtEighty()
     {
         GameObject player = Play.Level(3, 220);

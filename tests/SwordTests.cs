@@ -34,6 +34,16 @@ public class SwordTests
     }
 
     [Fact]
+    public void ASwingAtNothingGivesNoHit()
+    {
+        GameObject player = Play.Level(3, 220);
+        Play.Input(1, 1, 0, "xButton");
+        Play.Input(30);
+        Assert.False(GameObject.Find("sword").GetComponent<AudioSource>().isPlaying);
+        Assert.False(GameObject.Find("PopUp").transform.GetChild(0).gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ASwordHitOnTheSwitchRaisesItsPedestal()
     {
         GameObject player = Play.Level(3, 220);
