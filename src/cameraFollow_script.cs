@@ -44,6 +44,7 @@ public class cameraFollow_script : MonoBehaviour {
         //on positionne la camera pres de la cible
         Vector3 targetPosition =new Vector3(target.position.x, transform.position.y, target.position.z-68);
         transform.position = targetPosition;
+        lastPosition = transform.position;
 
         //on recherche le dernier path
         if (GameObject.Find("Path") != null)
