@@ -489,7 +489,7 @@ public static class Scenes
         for (int i = 2; i < 5; i++) Obj("doorPart_" + i, door.transform);
         Particles("doorSmoke", door.transform);
         GameObject puzzle = Obj("Puzzle 4");
-        Add<Puzzle_solved_script>(puzzle);
+        Add<Puzzle_solved_script>(puzzle).openDistance = 6;
         Add<lastPuzzle_CloseDoor>(puzzle).connectedDoor = door.transform;
     }
 
