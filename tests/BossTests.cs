@@ -180,10 +180,10 @@ public class BossTests
         GameObject player = Play.Level(1);
         PlayerPrefs.SetInt("level_index_2", 3);
         Transform door = GameObject.Find("door_4").transform;
-        Vector3 shut = door.GetChild(0).position;
-        // The door open as its solved puzzle left it; the player walks within 50 of the boss.
-        door.GetChild(0).position += Vector3.right * 6;
-        door.GetChild(1).position -= Vector3.right * 6;
+        Vector3 shut = new Vector3(-8, 0, -2);
+        // The solved puzzle has opened the door; the player walks within 50 of the boss.
+        Assert.True(shut + Vector3.right * 6 == door.GetChild(0).position);
+        Assert.True(shut - Vector3.right * 10 == door.GetChild(1).position);
         player.transform.position = new Vector3(0, 1.38f, 64);
         Host.Step(60);
         Assert.Equal(shut, door.GetChild(0).position);

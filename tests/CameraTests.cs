@@ -25,7 +25,10 @@ public class CameraTests
         Assert.True(cam.GetComponent<Collider>().enabled);
         Assert.False(GameObject.Find("lightBeam").transform.GetChild(4).GetComponent<MeshRenderer>().enabled);
 
+        // The foreground stands still while the camera does, then moves against it.
         Transform rocks = GameObject.Find("Rocks_front").transform, grass = GameObject.Find("Grass_front").transform;
+        Assert.Equal(new Vector3(-20, 2, -30), rocks.position);
+        Assert.Equal(new Vector3(20, 2, -30), grass.position);
         Vector3 c0 = cam.position, r0 = rocks.position, g0 = grass.position;
         GameObject.Find("lightBeam").SendMessage("upIndex");
         Play.Input(60);
