@@ -16,7 +16,8 @@ public static class Program
     public static void Main(string[] args)
     {
         int build = args.Length > 0 ? int.Parse(args[0]) : 2;
-        Scenes.Start(build);
+        string[] screen = (args.Length > 1 ? args[1] : "1280x800").Split('x');
+        Scenes.Start(build, int.Parse(screen[0]), int.Parse(screen[1]));
         List<string> lines = Console.IsInputRedirected ? Console.In.ReadToEnd().Split('\n').Select(l => l.Trim()).Where(l => l != "" && !l.StartsWith("#")).ToList() : new List<string>();
         if (lines.Count == 0) lines = new List<string> { "220", "40 1 0", "40 0 1", "20" };
         Print("start");
@@ -27,11 +28,17 @@ public static class Program
         }
     }
 
-    // One input line: FRAMES [H] [V] [BUTTON...], event OBJECT METHOD [ARG], or scene N.
+    // One input line: FRAMES [H] [V] [BUTTON...], event OBJECT METHOD [ARG], scene N, or pref KEY VALUE.
     public static void Play(string line)
     {
         List<string> t = Regex.Matches(line, "\"[^\"]*\"|\\S+").Select(m => m.Value.Trim('"')).ToList();
         if (t[0] == "scene") Host.LoadScene(int.Parse(t[1]));
+        else if (t[0] == "pref")
+        {
+            object value = Arg(t[2]);
+            if (value is int i) PlayerPrefs.SetInt(t[1], i);
+            else PlayerPrefs.SetFloat(t[1], (float)value);
+        }
         else if (t[0] == "event")
         {
             GameObject g = GameObject.Find(t[1]);
@@ -51,7 +58,8 @@ public static class Program
     {
         if (int.TryParse(s, out int i)) return i;
         if (float.TryParse(s.TrimEnd('f'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f)) return f;
-        return s;
+        GameObject g = GameObject.Find(s);
+        return g != null ? (object)g.transform : s;
     }
 
     static void Print(string line)

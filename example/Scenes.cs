@@ -17,11 +17,11 @@ public static class Scenes
     // One screen: orthographic size 15 on a 1280x800 screen shows 48 units across and 60 of ground in depth.
     public const float CameraHeight = 39.26f;
 
-    // A fresh start of the game: engine state, saved prefs and the scripts' static fields.
-    public static void Start(int buildIndex)
+    // A fresh start of the game on that screen: engine state, saved prefs and the scripts' static fields.
+    public static void Start(int buildIndex, int width = 1280, int height = 800)
     {
         Host.Reset();
-        Host.SetScreen(1280, 800);
+        Host.SetScreen(width, height);
         // The project's physics settings: the sword and the camera's trigger are kept apart.
         Physics.IgnoreLayerCollision(17, 29);
         foreach (FieldInfo f in typeof(sceneData).GetFields(BindingFlags.Public | BindingFlags.Static))
