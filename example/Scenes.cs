@@ -147,7 +147,7 @@ public static class Scenes
         if (build == 2) { SwordPickup(new Vector3(-18, 0, 20)); PushBox(new Vector3(-4, 1, 20)); Glyph(new Vector3(-20, 0, 2), "follow the light"); Decor(); }
         if (build == 3) { Targettable(new Vector3(-6, 0, 14)); SwordSwitch(new Vector3(-18, 1, 10), Targettable(new Vector3(-18, 0, 22), "Socle CameraTargettable (2)")); Birds(1, new Vector3(-10, 4, 24)); }
         if (build == 4) { Spikes(new Vector3(-2, 0, 4)); Life(new Vector3(-20, 1, 16)); LifeBeam(new Vector3(-20, 0, 0)); Butterflies(new Vector3(-6, 1, 24)); }
-        if (build == 5) { Birds(1, new Vector3(-10, 4, 24)); Fences(new Vector3(-2, 0, -8)); Rosace(new Vector3(0, 0, 0)); Switch(0, new Vector3(-15, 0, 20)); }
+        if (build == 5) { Birds(1, new Vector3(-10, 4, 24)); Fences(new Vector3(-4, 0, -30)); Rosace(new Vector3(0, 0, 0)); Targettable(new Vector3(0, 0, 10), "Socle CameraTargettable (13)"); Switch(0, new Vector3(-18, 0, 24)); }
         if (build == 6) LightBeamCube(new Vector3(-8, 20, 24));
         if (build == 7) Add<Level6_turnOffLight_StopLightBeam_script>(Obj("Level6_lightOff", null, new Vector3(-10, 0, 25)));
         if (build == 1) Add<moveLight_script>(lightBeam).enabled = false;
@@ -390,7 +390,11 @@ public static class Scenes
         GameObject sound = Obj(bossSound != null ? "Boss_sound" : "cameraExtra", cam.transform);
         if (bossSound != null)
         {
-            Add<AudioSource>(sound).volume = 0;
+            // The boss music plays from the start at volume 0, as playOnAwake would.
+            AudioSource music = Add<AudioSource>(sound);
+            music.volume = 0;
+            music.clip = new AudioClip { name = "bossMusic" };
+            music.Play();
             var mgr = sound.AddComponent(bossSound);
             bossSound.GetField("clips").SetValue(mgr, Clips(3));
         }
@@ -417,6 +421,7 @@ public static class Scenes
             gs.renderers = new Renderer[0];
         }
         Add<ghostMaster_script>(master);
+        Add<ghosts_script>(master);
     }
 
     static void Boss(int build)
