@@ -75,7 +75,7 @@ public class BossTests
 
         // boss_sound_manager crossfades from the camera's music to the boss music 32 s in.
         AudioSource bossSound = GameObject.Find("Boss_sound").GetComponent<AudioSource>();
-        Assert.Equal(0, bossSound.volume);
+        Assert.True(bossSound.isPlaying && bossSound.volume == 0);
         Until(() => Time.time > 32.5f, 1500);
         Assert.Equal(1, bossSound.volume);
         Assert.Equal(0, Camera.main.GetComponent<AudioSource>().volume);

@@ -92,8 +92,7 @@ public class CameraTests
     [InlineData(1920, 1080, 0.05f, 0, 0.9f, 1)]
     public void LetterboxFor4By3AndPillarboxFor16By9(int w, int h, float x, float y, float width, float height)
     {
-        Scenes.Start(3);
-        Host.SetScreen(w, h);
+        Scenes.Start(3, w, h);
         Host.Step(1);
         Rect r = Camera.main.rect;
         Assert.Equal(x, r.x, 3);

@@ -133,15 +133,15 @@ public class EffectsTests
         Assert.True(b == null);
     }
 
-    // Level_4's fences: sunk at start, raised one by one once the player has moved, within 35.
+    // Level_4's fences: sunk at start and through the spawn landing, raised one by one once the player walks within 35.
     [Fact]
     public void FencesRiseOneByOne()
     {
-        Scenes.Start(5);
-        Host.Step(150);
+        Play.Level(5, 220);
         Transform fences = GameObject.Find("fences").transform;
         Assert.Equal(0.69f - 6.4f, fences.GetChild(0).position.y, 3);
-        while (fences.GetChild(0).position.y < 0.69f) Host.Step(1);
+        Play.Input(10, 1, -0.8f);
+        for (int i = 0; i < 60 && fences.GetChild(0).position.y < 0.69f; i++) Host.Step(1);
         Assert.True(fences.GetChild(11).position.y < 0);
         Host.Step(30);
         Assert.All(fences.Cast<Transform>(), p => Assert.Equal(0.69f, p.position.y, 3));

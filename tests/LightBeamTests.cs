@@ -63,13 +63,12 @@ public class LightBeamTests
         Assert.Equal(end, sceneData.endOfLevelReached);
     }
 
-    static GameObject Restore(int build, params (string key, float value)[] saved)
+    // Saved prefs as an earlier run left them, read when the scene loads, as the example gives them.
+    static GameObject Restore(int build, params string[] prefs)
     {
         Scenes.Start(build);
-        foreach (var s in saved)
-            if (s.key.StartsWith("level_index")) PlayerPrefs.SetInt(s.key, (int)s.value);
-            else PlayerPrefs.SetFloat(s.key, s.value);
-        Host.LoadScene(build);
+        foreach (string pref in prefs) Program.Play("pref " + pref);
+        Program.Play("scene " + build);
         Host.Step(1);
         return GameObject.Find("Player");
     }
@@ -77,22 +76,20 @@ public class LightBeamTests
     [Fact]
     public void SavedProgressIsRestored()
     {
-        GameObject p = Restore(3, ("level_index_3", 2));
+        GameObject p = Restore(3, "level_index_3 2");
         Assert.Equal(2, Beam.index);
         Assert.Equal(XZ(GameObject.Find("Path").transform.GetChild(2)), XZ(Beam.transform));
         Assert.Equal(new Vector2(-15, 20), XZ(p.transform));
 
-        // Following a saved spot; the pedestal switch under "0" then sends the beam to waypoint 0.
-        p = Restore(5, ("level_5_PosX", -6), ("level_5_PosZ", 4), ("level_5_player_PosX", -12), ("level_5_player_PosZ", 14));
+        // Following a saved spot: the beam stays there.
+        p = Restore(5, "level_5_PosX -6.0", "level_5_PosZ 4.0", "level_5_player_PosX -12.0", "level_5_player_PosZ 14.0");
         Assert.True(Beam.followingTarget);
         Assert.Equal(new Vector2(-6, 4), XZ(Beam.transform));
         Assert.Equal(new Vector2(-12, 14), XZ(p.transform));
-        Host.Step(2);
-        Assert.False(Beam.followingTarget);
-        Assert.Equal(new Vector3(0, 19.28f, 0), Beam.transform.position);
-        Assert.Equal(Beam.transform, Camera.main.GetComponent<cameraFollow_script>().target);
+        Host.Step(60);
+        Assert.Equal(new Vector2(-6, 4), XZ(Beam.transform));
 
-        p = Restore(7, ("level_index_7", 9));
+        p = Restore(7, "level_index_7 9");
         Assert.Equal(7, Beam.index);
         Assert.Equal(7, PlayerPrefs.GetInt("level_index_7"));
         Assert.Equal(new Vector2(-15, 10), XZ(Beam.transform));
@@ -102,6 +99,35 @@ public class LightBeamTests
         Host.Step(125);
         Assert.True(Beam.followingTarget);
         Assert.False(Beam.transform.GetChild(4).gameObject.activeSelf);
+    }
+
+    // Level_4: a sword hit on pedestal (13) turns follow mode on; its clip event shows the birds;
+    // the switch the player then reaches ends follow mode and sends the beam to waypoint 0.
+    [Fact]
+    public void Level4PedestalBirdsAndFollowSwitch()
+    {
+        GameObject p = Play.Level(5, 220);
+        Play.Input(50, 1, -0.8f);
+        Play.Input(30);
+        Assert.Equal(1, Beam.index);
+        Play.Input(10, 0.5f, 1);
+        Play.Input(30);
+        Play.Input(1, 0, 1, "xButton");
+        Play.Input(60);
+        Transform socle = GameObject.Find("Socle CameraTargettable (13)").transform;
+        Assert.True(Beam.followingTarget);
+        Assert.Equal(new Vector2(0, 10), XZ(Beam.transform));
+        Assert.Null(GameObject.Find("bird_0"));
+        Beam.SendMessage("setCurrentTarget", socle);
+        Play.Input(1);
+        Assert.NotNull(GameObject.Find("bird_0"));
+
+        Play.Input(40, -0.49f, 0.87f);
+        Assert.True(Beam.followingTarget);
+        Play.Input(20, -0.49f, 0.87f);
+        Assert.False(Beam.followingTarget);
+        Assert.Equal(new Vector3(0, 19.28f, 0), Beam.transform.position);
+        Assert.Equal(Beam.transform, Camera.main.GetComponent<cameraFollow_script>().target);
     }
 
     [Fact]
