@@ -379,9 +379,9 @@ public static class Scenes
         cam.transform.rotation = Quaternion.Euler(30, 0, 0);
         Camera c = Add<Camera>(cam);
         c.orthographicSize = 15;
-        // Turned with the camera, the trigger's world box is 48 x 35.2 x 60: the screen's ground, z -32.4 to 27.6, from y -15 up.
-        BoxCollider trigger = Box(cam, new Vector3(48, 1, 68.7047f), true);
-        trigger.center = cam.transform.InverseTransformPoint(new Vector3(0, 2.609f, -2.4f));
+        // Turned with the camera, the trigger's world box is 48 x 55.2 x 60: the screen's ground, z -32.4 to 27.6, from y 20.2 down to -35, below the screen's bottom edge there.
+        BoxCollider trigger = Box(cam, new Vector3(48, 35.6092f, 48.723f), true);
+        trigger.center = cam.transform.InverseTransformPoint(new Vector3(0, -7.4f, -2.4f));
         Add<Rigidbody>(cam).isKinematic = true;
         Add<AudioSource>(cam);
         Add<LetterBoxing>(cam);
