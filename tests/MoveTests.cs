@@ -129,4 +129,32 @@ public class MoveTests
         Host.Step(5);
         Assert.Equal(0f, Play.Field<Vector2>(move, "dir").y);
     }
+
+    [Fact]
+    public void AForwardFallBehindAFloorMidScreenRespawnsOnAFloor()
+    {
+        // Level_6 restored at waypoint 7: with the camera there, floor_C's far edge (z 28) is mid-screen.
+        Scenes.Start(7);
+        Program.Play("pref level_index_7 7");
+        Program.Play("scene 7");
+        Host.Step(200);
+        GameObject player = GameObject.Find("Player");
+        Play.Input(60, -0.316f, 0.949f);
+        Hold(0, 1, 200, () => player.transform.position.z > 22);
+        Play.Input(30);
+
+        // A hit from behind throws the player forward over the edge: the fall that began with
+        // damage leaves the screen's bottom and respawns on floor_B with 10 damage.
+        player.GetComponent<player_move_script>().setHealth(-20, 20, player.transform.position - new Vector3(0, 0, 2));
+        float deepest = 0;
+        Hold(0, 0, 300, () =>
+        {
+            deepest = Mathf.Min(deepest, player.transform.position.y);
+            return player.transform.position.z < 0;
+        });
+        Assert.True(deepest < -20);
+        Assert.Equal(70, sceneData.playerHealth);
+        Assert.Equal(1.38f, player.transform.position.y, 2);
+        Assert.InRange(player.transform.position.z, -32, -14);
+    }
 }
