@@ -616,9 +616,9 @@ public class Boss_script : MonoBehaviour
       yield return null;
     }
 
-    // The length of the last frame's step (x and y only) seeds attackSpeed, so the follow-up lunge
-    // carries the charge's momentum.
-    float speed = Vector2.Distance(transform.position, previousPos) * 1;
+    // The length of the last frame's step seeds attackSpeed, so the follow-up lunge carries the
+    // charge's momentum.
+    float speed = Vector3.Distance(transform.position, previousPos) * 1;
     attackSpeed = speed;
 
     attack();

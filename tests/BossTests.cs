@@ -133,6 +133,22 @@ public class BossTests
         Assert.Equal(index + 1, Play.Script<moveLight_script>("lightBeam").index);
     }
 
+    // Step 2: the player over 30 ahead along z; the boss charges at it and its lunge carries the
+    // charge's last step.
+    [Fact]
+    public void AChargeAlongZCarriesItsSpeedIntoTheLunge()
+    {
+        GameObject player = AwakeBoss();
+        player.transform.position = new Vector3(Boss.transform.position.x, 1.38f, Boss.transform.position.z - 40);
+        Host.Step(2);
+        Bs.fightStep = 2;
+        Until(() => Play.State(Boss) == "Boss_rushing", 200);
+        Until(() => Play.State(Boss) == "Boss_attack", 200);
+        float z = Boss.transform.position.z;
+        Host.Step(60);
+        Assert.True(Boss.transform.position.z < z - 3);
+    }
+
     [Theory]
     [InlineData(1, 1, 1)]
     [InlineData(1, 3, 3)]
