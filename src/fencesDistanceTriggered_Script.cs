@@ -65,6 +65,12 @@ public class fencesDistanceTriggered_Script : MonoBehaviour {
             yield return new WaitForSeconds(0.005f);
         }
 
+        // A rise counts frames, not seconds: the last plank, started last, must come near its
+        // height before the wait that lets it snap.
+        while (planks[planks.Length - 1].position.y < 0.69f - 0.1f) {
+            yield return null;
+        }
+
         yield return new WaitForSeconds(0.1f);
 
         // Removing this component also stops any of its coroutines still running.

@@ -133,11 +133,15 @@ public class EffectsTests
         Assert.True(b == null);
     }
 
-    // Level_4's fences: sunk at start and through the spawn landing, raised one by one once the player walks within 35.
-    [Fact]
-    public void FencesRiseOneByOne()
+    // Level_4's fences: sunk at start and through the spawn landing, raised one by one once the player walks within 35,
+    // at 60 fps and at 30.
+    [Theory]
+    [InlineData(60)]
+    [InlineData(30)]
+    public void FencesRiseOneByOne(int fps)
     {
         Play.Level(5, 220);
+        Application.targetFrameRate = fps;
         Transform fences = GameObject.Find("fences").transform;
         Assert.Equal(0.69f - 6.4f, fences.GetChild(0).position.y, 3);
         Play.Input(10, 1, -0.8f);
