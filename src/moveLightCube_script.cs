@@ -39,7 +39,7 @@ public class moveLightCube_script : MonoBehaviour
         childLight = transform.GetChild(0).GetComponent<Light>();
         startIntensity = childLight.intensity;
         childLight.intensity = 0;
-        StartCoroutine(setIntensityTo(startIntensity));
+        StartCoroutine("setIntensityTo", startIntensity);
         impact = transform.GetChild(2).gameObject;
         // currentTarget must be assigned in the inspector before Awake runs.
         Vector3 lightPosFix = new Vector3(currentTarget.position.x, transform.position.y, currentTarget.position.z);
@@ -141,6 +141,9 @@ public class moveLightCube_script : MonoBehaviour
     void turnOffLight()
     {
         playerDead = true;
+        // The fade-in never meets its target exactly, so it still runs: it stops here, or the two
+        // fades would hold the light halfway.
+        StopCoroutine("setIntensityTo");
         StartCoroutine(setIntensityTo(0));
     }
 

@@ -145,7 +145,7 @@ public class moveLight_script : MonoBehaviour
             startIntensity = childLight.intensity;
             // The light starts dark and fades back to its inspector intensity.
             childLight.intensity = 0;
-            StartCoroutine(setIntensityTo(startIntensity));
+            StartCoroutine("setIntensityTo", startIntensity);
             impact = transform.GetChild(2).gameObject;
             // Only X/Z come from the target. The light keeps its own height here.
             Vector3 lightPosFix = new Vector3(currentTarget.position.x, transform.position.y, currentTarget.position.z);
@@ -494,6 +494,9 @@ public class moveLight_script : MonoBehaviour
     void turnOffLight()
     {
         playerDead = true;
+        // The fade-in never meets its target exactly, so it still runs: it stops here, or the two
+        // fades would hold the light halfway.
+        StopCoroutine("setIntensityTo");
         StartCoroutine(setIntensityTo(0));
     }
 

@@ -113,6 +113,9 @@ public class HealthTests
         Assert.True(sceneData.playerDead);
         Assert.Equal(saved, PlayerPrefs.GetInt("level_index_" + build));
         Assert.True(light.intensity < before);
+        // The fade-in ends there, so the light goes on down to dark.
+        Play.Input(900);
+        Assert.True(light.intensity < before / 10);
     }
 
     [Fact]
