@@ -243,7 +243,7 @@ public class player_move_script : MonoBehaviour {
 		fakeGrab = this.transform.GetChild(2).gameObject;
 		fakeGrab.SetActive(false);
 		
-		if(lightBeam.GetComponent<moveLight_script>().followingTarget){
+		if(lightBeam != null && lightBeam.GetComponent<moveLight_script>().followingTarget){
 			handSword.SetActive(false);
 			this.transform.GetChild(0).GetChild(2).GetChild(1).GetChild(0).gameObject.SetActive(true);
 			hasSword = true;
