@@ -1196,8 +1196,8 @@ public class player_move_script : MonoBehaviour {
 				
 				if(damageSpeed  == 0){
 					speed = Mathf.Lerp(speed, 0, 7 * Time.deltaTime);
-					dashingSpeed *= Mathf.Lerp(dashingSpeed, 0, 7 * Time.deltaTime);
-					attackingSpeed *= Mathf.Lerp(dashingSpeed, 0, 7 * Time.deltaTime);
+					dashingSpeed = Mathf.Lerp(dashingSpeed, 0, 7 * Time.deltaTime);
+					attackingSpeed = Mathf.Lerp(attackingSpeed, 0, 7 * Time.deltaTime);
 				} else {
 
 					if(!checkOutOfScreenColl()){

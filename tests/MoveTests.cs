@@ -55,6 +55,8 @@ public class MoveTests
         Assert.Contains(audio.clip, player.GetComponent<player_move_script>().outOfScreenSounds);
         Assert.True(audio.isPlaying);
         Play.Input(3, 1, 0);
+        // The crossing's event (index 0) eases the dash speed down from its cap of 30.
+        Assert.True(Play.Field<float>(player.GetComponent<player_move_script>(), "dashingSpeed") < 30);
         Assert.True(GameObject.Find("Particle_System_Screen_Transition").GetComponent<ParticleSystem>().emission.enabled);
         Transform ghosts = GameObject.Find("ghostMaster").transform;
         Vector3[] around = { new Vector3(0, 0, 60), new Vector3(48, 0, 0), new Vector3(0, 0, -60), new Vector3(-48, 0, 0) };
