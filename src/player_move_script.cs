@@ -1731,7 +1731,7 @@ public class player_move_script : MonoBehaviour {
 	}
 
 	bool isTakingDamage(){
-		bool damageState = currentState == eventState && anim.GetInteger("eventIndex") == 1;
+		bool damageState = currentState == eventState && anim.GetFloat("eventIndex") == 1;
 		// The hurt animation, or the first 20 frames after any applied damage, counts as taking
 		// damage.
 		if(damageState || Time.frameCount - damageCoolDown < 20){

@@ -205,6 +205,9 @@ public class BossTests
         Assert.Equal(shut, door.GetChild(0).position);
         Assert.False(GameObject.Find("Puzzle 4").GetComponent<Puzzle_solved_script>().enabled);
         Until(() => Bs.fightStep == 1, 600);
+        // The wake's blast plays the player's hurt animation, which guards it until it ends, and
+        // throws it back.
+        Until(() => Play.State(player) == "player_idle" && player.GetComponent<Rigidbody>().velocity.magnitude < 0.5f, 120);
 
         player.GetComponent<player_move_script>().setHealth(-100, 0); // a deadly hit
         Host.Step(3);

@@ -79,7 +79,7 @@ public class HealthTests
         Assert.Equal(0f, Bar.GetChild(0).localScale.x);
     }
 
-    // A hit within 10 frames is dropped whole; within 20 it only cuts the knockback to a quarter.
+    // A hit within 10 frames is dropped whole; within 20, or while the hurt animation plays, it only cuts the knockback to a quarter.
     [Fact]
     public void SecondHitWithinTenFramesIsIgnored()
     {
@@ -93,6 +93,11 @@ public class HealthTests
         Play.Input(7);
         move.setHealth(-10, -40);
         Assert.Equal(-10f, move.damageSpeed);
+        Assert.Equal(90, sceneData.playerHealth);
+        // Past 20 frames the hurt animation (0.5 s) still guards; once it ends a hit counts.
+        Play.Input(10);
+        Assert.Equal("player_events", Play.State(move.gameObject));
+        move.setHealth(-10, -40);
         Assert.Equal(90, sceneData.playerHealth);
         Play.Input(20);
         move.setHealth(-10, -40);
