@@ -23,12 +23,12 @@ public class dashGhost_script : MonoBehaviour
     {
         r.material.SetTexture("_MainTex", dashGhostTxt[index]);
         index++;
-        // After the last texture is set, the object is destroyed before its final frame is ever
-        // waited on.
+        // The last texture is shown for its 0.05 seconds too, then the object goes.
         if(index > dashGhostTxt.Length-1)
         {
             index = 0;
-            Destroy(gameObject);
+            Destroy(gameObject, 0.05f);
+            yield break;
         }
         yield return new WaitForSeconds(0.05f);
         StartCoroutine(changeTexture());

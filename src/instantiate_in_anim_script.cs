@@ -137,9 +137,8 @@ public class instantiate_in_anim_script : MonoBehaviour
     {
         while(dashFx_00_renderer.material.GetColor("_TintColor").a > 0)
         {
-            // Both colors are read from dashFx_01 and the loop stops on dashFx_00's alpha, so the
-            // order of these steps sets when the fade ends.
-            Color c1 = dashFx_01_renderer.material.GetColor("_TintColor");
+            // Each ring fades from its own color; the loop stops on dashFx_00's alpha.
+            Color c1 = dashFx_00_renderer.material.GetColor("_TintColor");
             Color c2 = dashFx_01_renderer.material.GetColor("_TintColor");
             c1.a -= 0.09f;
             c2.a -= 0.13f;

@@ -667,13 +667,13 @@ public class player_move_script : MonoBehaviour {
 			} else {
 				anim.Play("player_idle");
 				anim.SetInteger("state", 0);
-				if(speed > 10){
-					anim.Play("player_walking");
-					anim.SetInteger("state", 1);
-				}else if(speed > 18){
+				if(speed > 18){
 					switchActiveBow(false);
 					anim.Play("player_running");
 					anim.SetInteger("state", 2);
+				}else if(speed > 10){
+					anim.Play("player_walking");
+					anim.SetInteger("state", 1);
 				}
 			}
 			
@@ -1551,10 +1551,10 @@ public class player_move_script : MonoBehaviour {
 		if(isGrounded && distToGround < 0.2F && !isTakingDamage()){
 			if(speed < 1){
 				anim.Play("player_idle");
-			} else if(speed > 5){
-				anim.Play("player_walking");
-			} else if(speed > 15) {
+			} else if(speed > 15){
 				anim.Play("player_running");
+			} else if(speed > 5) {
+				anim.Play("player_walking");
 			}
 			
 		}
@@ -2105,7 +2105,7 @@ public class player_move_script : MonoBehaviour {
 					playerCam.cullingMask &= ~(1 << 10);
 					
 					speed = 0;
-					rb.velocity.Set(0, 0, 0);
+					rb.velocity = Vector3.zero;
 					gravity = 0;
 					
 					startCoroutineResetCloth();
@@ -2247,7 +2247,7 @@ public class player_move_script : MonoBehaviour {
 				audioSource.clip = wallHitSound;
 				audioSource.Play();
 				speed *= -1;
-				this.transform.eulerAngles = new Vector3(0, angle*180, 0);
+				this.transform.eulerAngles = new Vector3(0, angle*Mathf.Rad2Deg, 0);
 			}
 		} 
 	}
