@@ -171,7 +171,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(IEnumerator routine) { Engine.coroutines.ForEach(c => { if (c.owner == this && c.root == routine) c.done = true; }); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         // Stops only the coroutines started by that name, as in Unity.
         public void StopCoroutine(string methodName) { Engine.coroutines.ForEach(c => { if (c.owner == this && c.method == methodName) c.done = true; }); }
         public void StopAllCoroutines() { Engine.coroutines.ForEach(c => { if (c.owner == this) c.done = true; }); }
