@@ -321,11 +321,11 @@ public class player_move_script : MonoBehaviour {
 		if(endOfLevelReached){
 			
 
-			Vector3 lblp = new Vector3(lightBeam.transform.position.x, this.transform.position.y, lightBeam.transform.position.z);
+			Vector3 beamPos = new Vector3(lightBeam.transform.position.x, this.transform.position.y, lightBeam.transform.position.z);
 
 			if (currentState == endState) {
 				
-					this.transform.position = Vector3.Lerp(this.transform.position, lblp, Time.deltaTime * 2.0F);
+					this.transform.position = Vector3.Lerp(this.transform.position, beamPos, Time.deltaTime * 2.0F);
 			} else if (currentState == leavingLevelState) {
 				// lastState equals endState only on the first leaving frame, so the fade is
 				// scheduled once.
@@ -343,13 +343,13 @@ public class player_move_script : MonoBehaviour {
 						GameObject.Find ("loadingFade").SendMessage ("loadLevel", SceneManager.GetActiveScene ().buildIndex + 1);
 					}
 				}
-							// lblp keeps the current height, so enLevelUpSpeed is added to y every
+							// beamPos keeps the current height, so enLevelUpSpeed is added to y every
 							// frame: the climb per frame, eased from 0.1 toward 0.5.
 							if(enLevelUpSpeed < 4F){
 								enLevelUpSpeed = Mathf.Lerp(enLevelUpSpeed, 0.5F, 0.025F * Time.deltaTime);
 							}
 							
-							this.transform.position = lblp + Vector3.up * enLevelUpSpeed;
+							this.transform.position = beamPos + Vector3.up * enLevelUpSpeed;
 				
 			}
 			
@@ -368,7 +368,7 @@ public class player_move_script : MonoBehaviour {
 				sceneData.setPlayerIsFalling(false);
 			}
 
-			CaclulateDistToGround();
+			CalculateDistToGround();
 			
 			
 			// Must run after isGrounded is refreshed and before lastCatch, since it detects the
@@ -397,14 +397,10 @@ public class player_move_script : MonoBehaviour {
 				deadFlag = true;
 			}
 			
-			Vector3 dA = this.transform.position + rb.velocity.normalized;
+			Vector3 backCheckPos = this.transform.position + rb.velocity.normalized;
 			
-			bool backCheckFloor = Physics.Raycast(dA, -Vector3.up, offSetY() * 1.1F, 1<<8 | 1<<23);
+			bool backCheckFloor = Physics.Raycast(backCheckPos, -Vector3.up, offSetY() * 1.1F, 1<<8 | 1<<23);
 			if(backCheckFloor && !checkOutOfScreenColl()) {
-				float lssXZAxis = 1F;
-				if(Input.GetButton("rightButton")){
-					lssXZAxis = 2F;
-				}
 				speed = Mathf.Lerp(speed, 0, Time.deltaTime * 5F);
 			} else {
 				speed = 0;
@@ -423,9 +419,9 @@ public class player_move_script : MonoBehaviour {
 	void FixedUpdate() {
 		
 		
-		Vector3 sb = rb.velocity;
+		Vector3 velocity = rb.velocity;
 
-		Vector2 pos =   (Vector2)Camera.main.WorldToScreenPoint(this.transform.position);
+		Vector2 pos =   Camera.main.WorldToScreenPoint(this.transform.position);
 		
 		
 		// Skipped on Level_7, while grabbing, and for the first 55 frames after Start, so the
@@ -437,17 +433,17 @@ public class player_move_script : MonoBehaviour {
 				
 				float screenXOffSet = PlayerPrefs.GetFloat("xOffSet");
 				
-				float sU = 16;
-				float sV = 14;
+				float marginX = 16;
+				float marginY = 14;
 				
-				if (pos.x < sU + screenXOffSet)
+				if (pos.x < marginX + screenXOffSet)
 					dir.x = Mathf.Clamp(dir.x, 0F, 1F);
-				else if (pos.x > Screen.width - (sU + screenXOffSet))
+				else if (pos.x > Screen.width - (marginX + screenXOffSet))
 					dir.x = Mathf.Clamp(dir.x, -1F, 0F);
 
-				if (pos.y < sV)
+				if (pos.y < marginY)
 					dir.y = Mathf.Clamp(dir.y, 0F, 1F);
-				else if (pos.y > Screen.height - sV)
+				else if (pos.y > Screen.height - marginY)
 					dir.y = Mathf.Clamp(dir.y, -1F, 0F);
 				
 			}
@@ -455,11 +451,11 @@ public class player_move_script : MonoBehaviour {
 		
 
 		
-		sb.x = dir.x * speed;
+		velocity.x = dir.x * speed;
         // Vertical (z) movement is scaled up to 1.5x by |dir.y|. Example: pure x gives 1, a
         // diagonal of 0.707 gives about 1.21, pure z gives 1.5.
         float linX = Map(1F, 1.5F, 0.5F, 1F, Mathf.Abs(dir.y));
-        sb.z = dir.y * speed * linX;
+        velocity.z = dir.y * speed * linX;
 		
 		
 	
@@ -470,17 +466,17 @@ public class player_move_script : MonoBehaviour {
 		// gravity acts on y, at 1% during the opening spawn fall and 10% after.
 		if(!fallingForward){
 			if(reverseGravity){
-				sb.z += gravity;
+				velocity.z += gravity;
 			} else {
-				sb.z -= gravity;
+				velocity.z -= gravity;
 			}
 			
-			sb.y = 0;
+			velocity.y = 0;
 		} else {
 			if(startAnim){
-				sb.y -= gravity * 0.01F;
+				velocity.y -= gravity * 0.01F;
 			} else {
-				sb.y -= gravity * 0.1F;
+				velocity.y -= gravity * 0.1F;
 			}
 		}
 		
@@ -503,23 +499,23 @@ public class player_move_script : MonoBehaviour {
 			gravity = 0;
 		}
 
-		rb.velocity = sb;
+		rb.velocity = velocity;
 
 
 
 		float finalShadowScale = 60.0F;
-		CaclulateDistToGround();
+		CalculateDistToGround();
 		
-		float scph = Vector3.Distance(this.transform.position, shadowPlayer.position);
+		float shadowDistance = Vector3.Distance(this.transform.position, shadowPlayer.position);
 		if (isGrounded == true && currentState != fallingState) {
 		
-            scph = this.transform.position.y - shadowPlayer.position.y;
+            shadowDistance = this.transform.position.y - shadowPlayer.position.y;
 			finalShadowScale = 10;
 		}
 
-		float scphLerp = Map(1.5F, 0.8F, 2.5F, finalShadowScale, scph);
+		float shadowScale = Map(1.5F, 0.8F, 2.5F, finalShadowScale, shadowDistance);
 
-		shadowPlayer.localScale =  Vector3.one *  scphLerp;
+		shadowPlayer.localScale =  Vector3.one *  shadowScale;
 		
 		
 
@@ -560,27 +556,27 @@ public class player_move_script : MonoBehaviour {
 		}
 		
 		
-		RaycastHit lbijcRH;
+		RaycastHit lastPlatHit;
 
 		// The respawn is taken from the last frame's position, 0.6 behind the facing, so it is on
 		// the platform just left.
-		bool lbijc = Physics.Raycast(lastPos - this.transform.forward * 0.6F, -Vector3.up, out lbijcRH, 100, (1<<23) | (1<<8) );
+		bool lastPlatCheck = Physics.Raycast(lastPos - this.transform.forward * 0.6F, -Vector3.up, out lastPlatHit, 100, (1<<23) | (1<<8) );
 		
 		automaticJumpFlag = true;
 
-		if(lbijc){
+		if(lastPlatCheck){
 		
-			initRespawnPos(lbijcRH.collider);
+			initRespawnPos(lastPlatHit.collider);
 		}
 
 		
 		// Walking slowly (rightButton held, speed under 8) off a ledge drops straight into a fall
 		// instead of dashing.
-		bool slL =  Input.GetButton ("rightButton") && speed < 8F && !anim.GetBool("isGrabbing");
+		bool walkingSlowly =  Input.GetButton ("rightButton") && speed < 8F && !anim.GetBool("isGrabbing");
 		
 		
 		
-		if( isTakingDamage() || slL) {
+		if( isTakingDamage() || walkingSlowly) {
 			
 			initFall();
 			checkFallingForward();
@@ -746,26 +742,26 @@ public class player_move_script : MonoBehaviour {
 					anim.SetBool("isGrabbing",  true);
 					
 					Vector3 b = hit.collider.bounds.size * 0.5F;
-					Vector3 vb =  c.bounds.size * 1;
+					Vector3 playerSize =  c.bounds.size;
 					
 					Vector3 testTransform = this.transform.position;
 					if(this.transform.position.x < hit.transform.position.x - b.x ){
 						grabbingDir.Set(1, 0);
 						this.transform.eulerAngles = new Vector3(0, 90, 0);
-						testTransform.x = hit.transform.position.x - (b.x + vb.x);
+						testTransform.x = hit.transform.position.x - (b.x + playerSize.x);
 					}else if(this.transform.position.x > hit.transform.position.x + b.x ){
 						grabbingDir.Set(-1, 0);
 						dir.y = 0;
 						this.transform.eulerAngles = new Vector3(0, -90, 0);
-						testTransform.x = hit.transform.position.x + (b.x + vb.x);
+						testTransform.x = hit.transform.position.x + (b.x + playerSize.x);
 					}else if(this.transform.position.z > hit.transform.position.z){
 						this.transform.eulerAngles = new Vector3(0, 180, 0);
 						grabbingDir.Set(0, -1);
-						testTransform.z = hit.transform.position.z + (b.z + vb.z * 2);
+						testTransform.z = hit.transform.position.z + (b.z + playerSize.z * 2);
 					}else {
 						this.transform.eulerAngles = new Vector3(0, 0, 0);
 						grabbingDir.Set(0, 1);
-						testTransform.z = hit.transform.position.z - (b.z + vb.z);
+						testTransform.z = hit.transform.position.z - (b.z + playerSize.z);
 					}
 					
 				}
@@ -942,7 +938,7 @@ public class player_move_script : MonoBehaviour {
 		waitIsTouchingSomethingIsRunning = true;
 
 		bool wait = true;
-		bool adjustLandinPos = true;
+		bool adjustLandingPos = true;
 		while(wait){
 			// Waits until the player passes below the landing z, then until nothing blocks it.
 			// Only if it was never blocked is the player moved forward by half the remaining
@@ -953,13 +949,13 @@ public class player_move_script : MonoBehaviour {
 			yield return null;
 		}
 		while(isTouchingSomething(this.transform.position, new Vector3(c.bounds.size.x, c.bounds.size.y * 0.5F, c.bounds.size.z))){
-			adjustLandinPos = false;
+			adjustLandingPos = false;
 			yield return null;
 		}
 		if(isGrounded){
 			
 			
-			if(adjustLandinPos){
+			if(adjustLandingPos){
 				float d = Vector3.Distance(this.transform.position, screenLandingPos);
 
 				this.transform.position += Vector3.forward * (d / 2);
@@ -978,7 +974,7 @@ public class player_move_script : MonoBehaviour {
 		if(sceneData.playerHealth <= 0){
 			return;
 		}
-		CaclulateDistToGround();
+		CalculateDistToGround();
 		if(distToGround < 1.5F && isGrounded){
 			// Close to the floor the player is snapped down instead of entering the fall.
 			putOnFloor();
@@ -1037,7 +1033,7 @@ public class player_move_script : MonoBehaviour {
 
 					if(!fallingForward) {
 
-						CaclulateDistToGround();
+						CalculateDistToGround();
 						
 
 						if(this.transform.position.z > screenLandingPos.z && screenLandingPos != Vector3.zero){
@@ -1100,19 +1096,19 @@ public class player_move_script : MonoBehaviour {
 					// snapped onto it once the projected drop reaches its z.
 					bool hitDownPFCheck = Physics.Raycast(new Vector3(this.transform.position.x, -0.18F, this.transform.position.z), Vector3.forward, out hitDownPF, Mathf.Infinity, 1<<8);
 					if(hitDownPFCheck){
-						Vector3 dis = new Vector3(hitDownPF.point.x, 20F, hitDownPF.point.z) + this.transform.forward * 2;
+						Vector3 aboveLedge = new Vector3(hitDownPF.point.x, 20F, hitDownPF.point.z) + this.transform.forward * 2;
 						
 						RaycastHit hit;
 						
-						bool hitCheck = Physics.Raycast(dis, -Vector3.up, out hit, Mathf.Infinity, (1<<23) | (1<<8));
+						bool hitCheck = Physics.Raycast(aboveLedge, -Vector3.up, out hit, Mathf.Infinity, (1<<23) | (1<<8));
 						if(hitCheck) {
-							float newHeghtForFall = hit.collider.bounds.center.y + hit.collider.bounds.size.y * 0.5F + offSetY();
+							float newHeightForFall = hit.collider.bounds.center.y + hit.collider.bounds.size.y * 0.5F + offSetY();
 							
 							float currentDiffY = this.transform.position.y - (hit.collider.bounds.center.y + hit.collider.bounds.size.y * 0.5F + offSetY());
 							
 							Vector3 limitTest = new Vector3(this.transform.position.x, this.transform.position.y, this.transform.position.z + currentDiffY * 1.8F);
 							if(limitTest.z > hit.point.z){
-								this.transform.position =  new Vector3(this.transform.position.x, newHeghtForFall, hit.point.z);
+								this.transform.position =  new Vector3(this.transform.position.x, newHeightForFall, hit.point.z);
 							}
 						
 						}
@@ -1258,10 +1254,8 @@ public class player_move_script : MonoBehaviour {
 			
 		} else if(currentState == actionState) {
 
-			float gDF = anim.GetFloat("actionIndex");
-
 			
-			CaclulateDistToGround();
+			CalculateDistToGround();
 
 			if(hasCrossScreenDashing && isGrounded && distToGround < 0.2F){
 				anim.Play("player_running");
@@ -1280,19 +1274,19 @@ public class player_move_script : MonoBehaviour {
 					bool hitDownCheck = Physics.Raycast(new Vector3(this.transform.position.x, -0.18F, this.transform.position.z), Vector3.forward, out hitDown, Mathf.Infinity, 1<<8);
 
 					if(hitDownCheck){
-						Vector3 dis = new Vector3(hitDown.point.x, 20F, hitDown.point.z) + this.transform.forward * 2;
+						Vector3 aboveLedge = new Vector3(hitDown.point.x, 20F, hitDown.point.z) + this.transform.forward * 2;
 
 						RaycastHit hit;
 						
-						bool hitCheck = Physics.Raycast(dis, -Vector3.up, out hit, Mathf.Infinity, (1<<23) | (1 << 8) | (1 << 14));
+						bool hitCheck = Physics.Raycast(aboveLedge, -Vector3.up, out hit, Mathf.Infinity, (1<<23) | (1 << 8) | (1 << 14));
 						if(hitCheck) {
-							float newHeghtForFall = hit.collider.bounds.center.y + hit.collider.bounds.size.y * 0.5F + offSetY();
+							float newHeightForFall = hit.collider.bounds.center.y + hit.collider.bounds.size.y * 0.5F + offSetY();
 							
 							float currentDiffY = this.transform.position.y - (hit.collider.bounds.center.y + hit.collider.bounds.size.y * 0.5F + offSetY());
 							
 							Vector3 limitTest = new Vector3(this.transform.position.x, this.transform.position.y, this.transform.position.z + currentDiffY * 2.2F);
 							if(limitTest.z > hit.point.z){
-								this.transform.position =  new Vector3(this.transform.position.x, newHeghtForFall, hit.point.z);
+								this.transform.position =  new Vector3(this.transform.position.x, newHeightForFall, hit.point.z);
 							}
 						}
 					}
@@ -1360,7 +1354,7 @@ public class player_move_script : MonoBehaviour {
 				
 				angle = Mathf.Atan2 (joystick.x, joystick.y);
 				
-				float mSAdd, newMaxSpeedLerp;
+				float acceleration, newMaxSpeedLerp;
 				
 				if(speed > 0){
 					dir = joystick.normalized;
@@ -1406,10 +1400,10 @@ public class player_move_script : MonoBehaviour {
 									putOnFloor();
 								}
 								
-								RaycastHit lsRH;
-								bool ls = Physics.Raycast(lastPos - this.transform.forward * 0.6F, -Vector3.up, out lsRH, 100, (1<<23) | (1<<8) );
-								if(ls){
-									initRespawnPos(lsRH.collider);
+								RaycastHit lastPlatHit;
+								bool lastPlatCheck = Physics.Raycast(lastPos - this.transform.forward * 0.6F, -Vector3.up, out lastPlatHit, 100, (1<<23) | (1<<8) );
+								if(lastPlatCheck){
+									initRespawnPos(lastPlatHit.collider);
 								}
 
 								switchActiveSword(false);
@@ -1442,7 +1436,7 @@ public class player_move_script : MonoBehaviour {
 						maxSpeed = speedMap * 23;
 					}
 					
-					mSAdd = 1;
+					acceleration = 1;
 					
 				}else {
 					
@@ -1453,16 +1447,16 @@ public class player_move_script : MonoBehaviour {
 					}
 					
 					
-					mSAdd = 0.5F;
+					acceleration = 0.5F;
 				}
 				
 				// Acceleration is 1 per frame with the stick pushed far, 0.5 otherwise. It is 25%
 				// less while speed is still at or below zero after a recoil.
 				if(speed < maxSpeed) {
 					if(speed <= 0){
-						mSAdd *= 0.75F;
+						acceleration *= 0.75F;
 					}
-					speed += mSAdd;
+					speed += acceleration;
 				} else if(speed > maxSpeed) {
 					speed = maxSpeed;
 				}
@@ -1515,8 +1509,8 @@ public class player_move_script : MonoBehaviour {
 		if(rb.velocity.z > 0 && !isGrounded){
 			// Moving up-screen in the air with floor below at the respawn depth turns the fall
 			// into a forward fall.
-			bool ls = Physics.Raycast(new Vector3(this.transform.position.x, this.transform.position.y, respawnPos.z), -Vector3.up, Mathf.Infinity, (1<<8) | (1<<23));
-			if(ls){
+			bool floorCheck = Physics.Raycast(new Vector3(this.transform.position.x, this.transform.position.y, respawnPos.z), -Vector3.up, Mathf.Infinity, (1<<8) | (1<<23));
+			if(floorCheck){
 				fallingForward = true;
 				fallingForwardFlag = true;
 				ghostMaster.SetActive(false);
@@ -1529,11 +1523,11 @@ public class player_move_script : MonoBehaviour {
 	IEnumerator backToRunState(){
 		backToRunStateIsRunning = true;
 		
-		float ls = Vector2.Angle(new Vector2(rb.velocity.x, rb.velocity.z), new Vector2(joystick.x, joystick.y));
+		float turnAngle = Vector2.Angle(new Vector2(rb.velocity.x, rb.velocity.z), new Vector2(joystick.x, joystick.y));
 		
 		
 		// A sharp reversal at speed skids instead of returning to the ground animations.
-		if( ls > 120 && speed > 15){
+		if( turnAngle > 120 && speed > 15){
 			
 			playEventAnim(5);
 			
@@ -1546,7 +1540,7 @@ public class player_move_script : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.05F);
 		
-		CaclulateDistToGround();
+		CalculateDistToGround();
 		
 		if(isGrounded && distToGround < 0.2F && !isTakingDamage()){
 			if(speed < 1){
@@ -1565,9 +1559,9 @@ public class player_move_script : MonoBehaviour {
 
 	void clothHandler(){
 	
-		float awTime = angle * Mathf.Rad2Deg;
-		float bwTime = lastAngle * Mathf.Rad2Deg;
-		float diff = Mathf.Abs(awTime - bwTime);
+		float angleDeg = angle * Mathf.Rad2Deg;
+		float lastAngleDeg = lastAngle * Mathf.Rad2Deg;
+		float diff = Mathf.Abs(angleDeg - lastAngleDeg);
 		
 		// Angles come from Atan2 in -180..180, so crossing straight down the screen counts as a
 		// jump of nearly 360 degrees and also emits smoke.
@@ -1697,12 +1691,12 @@ public class player_move_script : MonoBehaviour {
 	
 	void InstantiateRunSmoke(){
 		for(int i = 0; i < 2;i++){
-			float ebI = 0.5F;
+			float spread = 0.5F;
 			
 			
-			Vector3 pos = new Vector3(this.transform.position.x + Random.Range(-ebI, ebI), this.transform.position.y - 2.0F, this.transform.position.z + Random.Range(-ebI, ebI));
-			GameObject lsG = (GameObject)Instantiate(runSmoke, pos , Quaternion.identity);
-			lsG.transform.eulerAngles = new Vector3(90F, 0.0F, 0.0F);
+			Vector3 pos = new Vector3(this.transform.position.x + Random.Range(-spread, spread), this.transform.position.y - 2.0F, this.transform.position.z + Random.Range(-spread, spread));
+			GameObject smoke = Instantiate(runSmoke, pos , Quaternion.identity);
+			smoke.transform.eulerAngles = new Vector3(90F, 0.0F, 0.0F);
 		}
 	}
 	
@@ -1713,13 +1707,13 @@ public class player_move_script : MonoBehaviour {
 		}
 		
 		if(c == null){
-			RaycastHit fe;
+			RaycastHit floorHit;
 			
-			bool feCheck = Physics.Raycast(pos, -Vector3.up, out fe, 100, (1<<8) | (1<<23));
-			if(feCheck) {
+			bool floorCheck = Physics.Raycast(pos, -Vector3.up, out floorHit, 100, (1<<8) | (1<<23));
+			if(floorCheck) {
 				
 			
-				this.transform.position = new Vector3(this.transform.position.x, fe.collider.bounds.center.y + fe.collider.bounds.size.y * 0.5F + offSetY(), this.transform.position.z);
+				this.transform.position = new Vector3(this.transform.position.x, floorHit.collider.bounds.center.y + floorHit.collider.bounds.size.y * 0.5F + offSetY(), this.transform.position.z);
 		
 			
 			}
@@ -1746,7 +1740,7 @@ public class player_move_script : MonoBehaviour {
 		if(collision.gameObject.layer == 8 ||collision.gameObject.layer == 23){
 			
 			if(currentState == actionState){
-				CaclulateDistToGround();
+				CalculateDistToGround();
 				if(distToGround < 0.2F && !backToRunStateIsRunning){
 
 					StartCoroutine(backToRunState());
@@ -1762,7 +1756,7 @@ public class player_move_script : MonoBehaviour {
 				// Contacts within 1 above to 1.5 below the surface top are treated as steps.
 				// Rounding to 2 decimals keeps float noise from changing the result.
 				float diffYRaw = this.transform.position.y - (collision.collider.bounds.center.y + collision.collider.bounds.size.y * 0.5F + offSetY());
-				float diffY = (float)System.Math.Round((double)diffYRaw, 2);
+				float diffY = (float)System.Math.Round(diffYRaw, 2);
 				
 				if(diffY < 1.0F && diffY > -1.5F) {
 					
@@ -1770,9 +1764,7 @@ public class player_move_script : MonoBehaviour {
 					
 					if(!checkOutOfScreenColl()){
 						
-						Vector3 thisPos = this.transform.position;
-						
-						Vector3 wallCheckPos =  new Vector3(thisPos.x, this.transform.position.y - (offSetY() - 0.2F), this.transform.position.z);
+						Vector3 wallCheckPos =  new Vector3(this.transform.position.x, this.transform.position.y - (offSetY() - 0.2F), this.transform.position.z);
 						
 						
 						
@@ -1792,7 +1784,7 @@ public class player_move_script : MonoBehaviour {
 						}
 						
 						float diffYRaw2 = this.transform.position.y - (collision.collider.bounds.center.y + collision.collider.bounds.size.y * 0.5F + offSetY());
-						diffYRaw2 = (float)System.Math.Round((double)diffYRaw2, 2);
+						diffYRaw2 = (float)System.Math.Round(diffYRaw2, 2);
 						
 						
 						
@@ -1847,12 +1839,12 @@ public class player_move_script : MonoBehaviour {
 				// switches gravity to +z.
 				if(respawnPos.z < this.transform.position.z){
 					
-					Vector3 lssLifRes = new Vector3(this.transform.position.x, this.transform.position.y - offSetY(), this.transform.position.z);
-					RaycastHit lssLifRh;
-					int lssLifRes2 = (1<<23 | 1<<18 | 1<<14 | 1<<13);
+					Vector3 feetPos = new Vector3(this.transform.position.x, this.transform.position.y - offSetY(), this.transform.position.z);
+					RaycastHit wallHit;
+					int wallMask = (1<<23 | 1<<18 | 1<<14 | 1<<13);
 					
-					bool lssLifResBool = Physics.Linecast(lssLifRes , new Vector3(this.transform.position.x, lssLifRes.y, respawnPos.z), out lssLifRh, lssLifRes2);
-					if(lssLifResBool){
+					bool wallBetween = Physics.Linecast(feetPos , new Vector3(this.transform.position.x, feetPos.y, respawnPos.z), out wallHit, wallMask);
+					if(wallBetween){
 						
 						reverseGravity = true;
 					}
@@ -1872,7 +1864,7 @@ public class player_move_script : MonoBehaviour {
 	
 	
 	void OnCollisionExit(Collision collision) {
-		CaclulateDistToGround();
+		CalculateDistToGround();
 		
 		
 		if(collision.gameObject.layer == 8 || collision.gameObject.layer == 23  ){
@@ -1946,7 +1938,7 @@ public class player_move_script : MonoBehaviour {
 			
 			if(currentState == fallingState && fallingForward && isGrounded && !isTakingDamage()){
 
-				CaclulateDistToGround();
+				CalculateDistToGround();
 
 				// A forward fall lands once within 0.5 of the floor. startAnim is cleared so later
 				// forward falls use the stronger gravity.
@@ -2007,7 +1999,7 @@ public class player_move_script : MonoBehaviour {
 			// Horizontal edges use the saved x offset as margin. The destination moves one screen
 			// width, or twice vertExtent in z.
 			float screenXOffSet = PlayerPrefs.GetFloat("xOffSet");
-			bool ogFalse = false;
+			bool exitedBottom = false;
 			
 			if(screenPos.x > screenW - screenXOffSet){
 				dest.x -= horzExtent;
@@ -2018,7 +2010,7 @@ public class player_move_script : MonoBehaviour {
 			if(screenPos.y > screenH){
 				dest.z -= vertExtent  *2;
 			} else if(screenPos.y < 0){
-					ogFalse = true;
+					exitedBottom = true;
 					if(!fallingForward){
 						dest.z += vertExtent * 2;
 						
@@ -2119,8 +2111,7 @@ public class player_move_script : MonoBehaviour {
 					mainCamera.SendMessage("setQuake", 0.5F);
 
 					
-					int lls = -10;
-					setHealth(lls, 0);
+					setHealth(-10, 0);
 					
 			
 					currentState = eventState;
@@ -2132,11 +2123,9 @@ public class player_move_script : MonoBehaviour {
 					
 					mainCamera.SendMessage("setIntensity", 1F);
 					
-					Vector3 aw = this.transform.position;
+					bool floorAtRespawnDepth = Physics.Raycast(new Vector3(this.transform.position.x, this.transform.position.y, respawnPos.z), -Vector3.up, Mathf.Infinity, (1<<23) | 1<<8);
 					
-					bool awCheck = Physics.Raycast(new Vector3(aw.x, this.transform.position.y, respawnPos.z), -Vector3.up, Mathf.Infinity, (1<<23) | 1<<8);
-					
-					if(!awCheck){
+					if(!floorAtRespawnDepth){
 						fallingForward = false;
 						
 					} else if(gravity > 10){
@@ -2151,28 +2140,28 @@ public class player_move_script : MonoBehaviour {
 					// Each screen crossing keeps 80% of the accumulated gravity.
 					gravity *= 0.8F;
 					
-					if(currentState == fallingState && ogFalse){
+					if(currentState == fallingState && exitedBottom){
 						
 						
 						// After dropping out of the bottom of a screen mid-fall, the floor is
 						// found along the camera's view from the upper part of the new screen, and
 						// the player is set on it.
-						Vector3 ogA = new Vector3(this.transform.position.x, mainCamera.transform.position.y + vertExtent * 0.5F, mainCamera.transform.position.z);
-						RaycastHit ogHit;
-						bool ogCheck = Physics.Raycast(ogA, mainCamera.transform.TransformDirection(Vector3.forward), out ogHit, Mathf.Infinity, (1<<8) | (1<<23));
+						Vector3 viewRayStart = new Vector3(this.transform.position.x, mainCamera.transform.position.y + vertExtent * 0.5F, mainCamera.transform.position.z);
+						RaycastHit floorHit;
+						bool floorCheck = Physics.Raycast(viewRayStart, mainCamera.transform.TransformDirection(Vector3.forward), out floorHit, Mathf.Infinity, (1<<8) | (1<<23));
 						
 						
 
-						if(ogCheck){
+						if(floorCheck){
 							
 							screenLandingPos = Vector3.zero;
 							
-							this.transform.position = new Vector3(this.transform.position.x, ogHit.point.y + offSetY(), ogHit.point.z);
+							this.transform.position = new Vector3(this.transform.position.x, floorHit.point.y + offSetY(), floorHit.point.z);
 						}
 						
 					}
 					
-					ogFalse = false;
+					exitedBottom = false;
 					
 					
 					if(anim.GetBool("isGrabbing")){
@@ -2252,7 +2241,7 @@ public class player_move_script : MonoBehaviour {
 		} 
 	}
 	
-	void CaclulateDistToGround(){
+	void CalculateDistToGround(){
 		RaycastHit hitDown;
 
 		
@@ -2263,7 +2252,7 @@ public class player_move_script : MonoBehaviour {
 			// decimals so exact-zero tests on a flat floor are stable. When the ray hits nothing,
 			// distToGround keeps its previous value.
 			float diffYRaw = this.transform.position.y - (hitDown.collider.bounds.center.y + hitDown.collider.bounds.size.y * 0.5F + offSetY());
-			diffYRaw = (float)System.Math.Round((double)diffYRaw, 4);
+			diffYRaw = (float)System.Math.Round(diffYRaw, 4);
 			
 			distToGround = diffYRaw;
 			
@@ -2288,10 +2277,10 @@ public class player_move_script : MonoBehaviour {
 			b = c.bounds.size *  2;
 		}
 		
-		Vector3 cbd =  b;
+		Vector3 cornerOffset =  b;
 		
-		cbd.z *= 0.5F;
-		cbd.x *= 0.5F;
+		cornerOffset.z *= 0.5F;
+		cornerOffset.x *= 0.5F;
 		
 		Vector3 center = new Vector3(pos.x, pos.y , pos.z);
 		
@@ -2304,11 +2293,11 @@ public class player_move_script : MonoBehaviour {
 		for(int i = 0; i < 16; i += 4){
 			
 			
-			directions[i] =  new Vector3(center.x + cbd.x, center.y - cbd.y + cbd.y / 8 * i, center.z - cbd.z);
-			directions[i + 1] =  new Vector3(center.x - cbd.x, center.y - cbd.y + cbd.y / 8 * i, center.z - cbd.z);
+			directions[i] =  new Vector3(center.x + cornerOffset.x, center.y - cornerOffset.y + cornerOffset.y / 8 * i, center.z - cornerOffset.z);
+			directions[i + 1] =  new Vector3(center.x - cornerOffset.x, center.y - cornerOffset.y + cornerOffset.y / 8 * i, center.z - cornerOffset.z);
 			
-			directions[i + 2] = new Vector3(center.x - cbd.x, center.y - cbd.y + cbd.y / 8 * i, center.z + cbd.z);
-			directions[i + 3] = new Vector3(center.x + cbd.x, center.y - cbd.y + cbd.y / 8 * i, center.z + cbd.z);
+			directions[i + 2] = new Vector3(center.x - cornerOffset.x, center.y - cornerOffset.y + cornerOffset.y / 8 * i, center.z + cornerOffset.z);
+			directions[i + 3] = new Vector3(center.x + cornerOffset.x, center.y - cornerOffset.y + cornerOffset.y / 8 * i, center.z + cornerOffset.z);
 			
 		}
 
@@ -2318,7 +2307,7 @@ public class player_move_script : MonoBehaviour {
 			layerMask = 1<<27 | 1<<23 | 1<<18 | 1<<14 | 1<<13;
 		}
 		
-		float sizeDownCheck = cbd.y * 4;
+		float sizeDownCheck = cornerOffset.y * 4;
 		
 		int ignoreToCheckGround = 0;
 		
@@ -2336,7 +2325,7 @@ public class player_move_script : MonoBehaviour {
 			
 			}
 		
-		// Four vertical linecasts run from above the top ring (raised by 4 * cbd.y) down to the
+		// Four vertical linecasts run from above the top ring (raised by 4 * cornerOffset.y) down to the
 		// bottom corners. They catch anything inside the box's footprint on the masked layers.
 		results[17] = Physics.Linecast(new Vector3(directions[12].x, directions[12].y + sizeDownCheck, directions[12].z), directions[0], layerMask);
 		results[18] = Physics.Linecast(new Vector3(directions[13].x, directions[13].y + sizeDownCheck, directions[13].z), directions[1], layerMask);
@@ -2384,13 +2373,13 @@ public class player_move_script : MonoBehaviour {
 			yield return new WaitForSeconds(0.2F);
 		}
 		yield return new WaitForSeconds(0.1F);
-		bool sF = false;
+		bool fallStarted = false;
 		// A player still above ground is made to fall once, then speed eases to zero after
 		// touching down.
 		while(distToGround > 0.1F){
-			if(currentState != fallingState && !sF){
+			if(currentState != fallingState && !fallStarted){
 				initFall();
-				sF = true;
+				fallStarted = true;
 			}
 			yield return null;
 		}
@@ -2431,11 +2420,11 @@ public class player_move_script : MonoBehaviour {
 	}
 	
 	void fadeToWhite(){
-		Transform mT = mainCamera.transform.GetChild(2);
+		Transform fader = mainCamera.transform.GetChild(2);
 		
-		mT.SendMessage("setSpriteTo", "white");
-		mT.SendMessage("fadeTo", 255F);
-		mT.SendMessage("setSpeed", 0.25F);
+		fader.SendMessage("setSpriteTo", "white");
+		fader.SendMessage("fadeTo", 255F);
+		fader.SendMessage("setSpeed", 0.25F);
 		
 	}
 	
@@ -2574,7 +2563,7 @@ public class player_move_script : MonoBehaviour {
 			return;
 		}
 		
-		CaclulateDistToGround();
+		CalculateDistToGround();
 		// Damage taken high above the ground during a fall waits until the fall ends.
 		if(distToGround > 1.0F && isGrounded && currentState == fallingState){
 			
@@ -2642,9 +2631,9 @@ public class player_move_script : MonoBehaviour {
 			box = new Vector3(1, 2.7593915F, 1);
 		}
 
-		Vector3 ogCur = _currentPos;
+		Vector3 originalPos = _currentPos;
 		
-		Vector2 pos =   (Vector2)Camera.main.WorldToScreenPoint(_currentPos);
+		Vector2 pos =   Camera.main.WorldToScreenPoint(_currentPos);
 		
 		
 		float screenXOffSet = PlayerPrefs.GetFloat("xOffSet");
@@ -2703,7 +2692,7 @@ public class player_move_script : MonoBehaviour {
 			box = new Vector3(box.x, box.y, box.z * 0.99F);
 			
 		if(_absoluteMax.x > screenW - (10 + screenXOffSet)){
-					Vector3 offSetTest = new Vector3(ogCur.x - horzExtent, ogCur.y, ogCur.z);
+					Vector3 offSetTest = new Vector3(originalPos.x - horzExtent, originalPos.y, originalPos.z);
 					
 				if(isTouchingSomething(offSetTest, box)){
 						return true;
@@ -2712,7 +2701,7 @@ public class player_move_script : MonoBehaviour {
 				
 				
 			} else if(_absoluteMax.x < (10 + screenXOffSet)){
-				Vector3 offSetTest = new Vector3(ogCur.x + horzExtent, ogCur.y, ogCur.z);
+				Vector3 offSetTest = new Vector3(originalPos.x + horzExtent, originalPos.y, originalPos.z);
 					
 				if(isTouchingSomething(offSetTest, box)){
 						return true;
@@ -2722,7 +2711,7 @@ public class player_move_script : MonoBehaviour {
 					
 				} else if(_absoluteMax.y > screenH - 10){ 
 				
-					Vector3 offSetTest = new Vector3(ogCur.x, ogCur.y, ogCur.z - vertExtent);
+					Vector3 offSetTest = new Vector3(originalPos.x, originalPos.y, originalPos.z - vertExtent);
 					
 					if(isTouchingSomething(offSetTest, box)){
 						return true;
@@ -2730,7 +2719,7 @@ public class player_move_script : MonoBehaviour {
 					
 					
 				} else if(_absoluteMax.y < 10){
-					Vector3 offSetTest = new Vector3(ogCur.x, ogCur.y, ogCur.z + vertExtent);
+					Vector3 offSetTest = new Vector3(originalPos.x, originalPos.y, originalPos.z + vertExtent);
 					if(isTouchingSomething(offSetTest, box)){
 						return true;
 					}
