@@ -7,12 +7,12 @@ public class Boss_Arm_script : MonoBehaviour {
     public int damageValue;
     public int recoilValue;
 
-    bool flag = false;
+    bool initialized = false;
     bool boss = false;
 
 	void Start () {
-        if (!flag) {
-            flag = true;
+        if (!initialized) {
+            initialized = true;
             // directionRelative is set only if an object named boss exists at Start; a hit uses
             // its position.
             if (GameObject.Find("boss") != null) {

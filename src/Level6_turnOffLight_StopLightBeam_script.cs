@@ -19,16 +19,16 @@ public class Level6_turnOffLight_StopLightBeam_script : MonoBehaviour
         setLightIntensity();
     }
 
-    bool flag;
+    bool beamStopped;
     private void setLightIntensity()
     {
-        // Runs once when the path index reaches 8; the flag stops the message from being resent
-        // every frame afterwards.
-        if (sceneData.currentIndexPath == 8 && !flag)
+        // Runs once when the path index reaches 8; beamStopped stops the message from being
+        // resent every frame afterwards.
+        if (sceneData.currentIndexPath == 8 && !beamStopped)
         {
             lightBeam.GetComponent<moveLight_script>().followingTarget = true;
             lightBeam.SendMessage("turnOffParticleSystemAndLightBeam");
-            flag = true;
+            beamStopped = true;
             // Removes only this component after five seconds; the GameObject stays.
             Destroy(gameObject.GetComponent<Level6_turnOffLight_StopLightBeam_script>(), 5);
         }

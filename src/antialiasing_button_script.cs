@@ -52,34 +52,34 @@ public class antialiasing_button_script : MonoBehaviour
 				int tempAntialiasingSetting = QualitySettings.antiAliasing;
 
 
-				int temp = tempAntialiasingSetting;
+				int nextSetting = tempAntialiasingSetting;
 
 				// Cycles 0, 2, 4, 8 and back to 0; any other value restarts at 0.
 				switch (tempAntialiasingSetting) {
 				case 0:
-						temp = 2;
+						nextSetting = 2;
 						
 						break;
 				case 2:
-						temp = 4;
+						nextSetting = 4;
 						
 						break;
 				case 4:
-						temp = 8;
+						nextSetting = 8;
 						
 						break;
 				case 8:
-						temp = 0;
+						nextSetting = 0;
 						
 						break;
 				default:
-						temp = 0;
+						nextSetting = 0;
 						break;
 				
 				}
 
 
-				QualitySettings.antiAliasing = temp;
+				QualitySettings.antiAliasing = nextSetting;
 
 				setButtonText ();
 		}

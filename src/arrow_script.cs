@@ -144,10 +144,10 @@ public class arrow_script : MonoBehaviour
     void initParticles()
     {
         // Half the trail particles are rolled 45 degrees for variety.
-        int pos = Random.Range(0, 2);
+        int coin = Random.Range(0, 2);
         int z = 0;
 
-        if (pos == 0)
+        if (coin == 0)
             z = 45;
 
         for (int i = 0; i < 2; i++)

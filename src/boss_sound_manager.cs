@@ -7,7 +7,7 @@ public class boss_sound_manager : MonoBehaviour
     AudioSource mainCameraAudioSource;
     public AudioClip[] clips;
 
-    bool flag;
+    bool endGameFadedOut;
 
 
     // Use this for initialization
@@ -27,9 +27,9 @@ public class boss_sound_manager : MonoBehaviour
 
     void startFade()
     {
-        // flag is set only when the end-game fade-out finishes, so this crossfade cannot bring the
-        // music back afterwards.
-        if(!flag)
+        // endGameFadedOut is set only when the end-game fade-out finishes, so this crossfade
+        // cannot bring the music back afterwards.
+        if(!endGameFadedOut)
             StartCoroutine(fade());
     }
 
@@ -65,6 +65,6 @@ public class boss_sound_manager : MonoBehaviour
             
             yield return null;
         }
-        flag = true;
+        endGameFadedOut = true;
     }
 }

@@ -8,7 +8,7 @@ public class boss_sound_manager_Level7 : MonoBehaviour
     public AudioClip[] clips;
     Transform player;
 
-    bool flag;
+    bool switchStarted;
     
 
     // Use this for initialization
@@ -23,11 +23,11 @@ public class boss_sound_manager_Level7 : MonoBehaviour
 
     void FixedUpdate()
     {
-        // flag makes the switch start only once, on the first fixed step after the player passes z
-        // 757.
-        if(player.position.z > 757 && !flag)
+        // switchStarted makes the switch start only once, on the first fixed step after the
+        // player passes z 757.
+        if(player.position.z > 757 && !switchStarted)
         {
-            flag = true;
+            switchStarted = true;
             StartCoroutine(switchSoundToBossApproach());
         }
     }

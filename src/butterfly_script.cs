@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class butterfly_script : MonoBehaviour
 {
-    private Transform p;
+    private Transform player;
     public AudioClip[] audioClips = new AudioClip[10];
-    Animator a;
+    Animator anim;
     bool isTriggered;
     float speed;
     AudioSource audioSource;
@@ -12,13 +12,13 @@ public class butterfly_script : MonoBehaviour
 
     void Start()
     {
-        p = GameObject.Find("Player").transform;
-        a = transform.GetChild(0).GetComponent<Animator>();
+        player = GameObject.Find("Player").transform;
+        anim = transform.GetChild(0).GetComponent<Animator>();
         speed = Random.Range(25f, 35f);
 
         float size = Random.Range(0.8f, 1f);
         transform.localScale *= size;
-        a.speed = Random.Range(0.5f, 1.2f);
+        anim.speed = Random.Range(0.5f, 1.2f);
         audioSource = GetComponent<AudioSource>();
     }
 
@@ -57,17 +57,17 @@ public class butterfly_script : MonoBehaviour
         if (dist < 15)
         {
             isTriggered = true;
-            a.speed = 1;
-            LookAwayFrom(p.position);
+            anim.speed = 1;
+            LookAwayFrom(player.position);
             // The integer maximum is exclusive, so every slot can be chosen; each must hold a
             // clip.
             audioSource.clip = audioClips[Random.Range(0, audioClips.Length)];
             audioSource.Play();
             timer = Time.frameCount;
 
-            if(a != null)
+            if(anim != null)
             {
-                a.Play("butterly_flying");
+                anim.Play("butterly_flying");
             }
 
             if (transform.GetChild(0) != null)

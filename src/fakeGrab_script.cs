@@ -6,7 +6,7 @@ public class fakeGrab_script : MonoBehaviour
     public Transform linkedObj;
     public Transform father;
 
-    private bool flag;
+    private bool dropTried;
 
     // Use this for initialization
     void Start()
@@ -21,11 +21,11 @@ public class fakeGrab_script : MonoBehaviour
     }
 
     /// <summary>
-    /// Re-enabling clears flag so a new grab can be released again.
+    /// Re-enabling clears dropTried so a new grab can be released again.
     /// </summary>
     private void OnEnable()
     {
-        flag = false;
+        dropTried = false;
     }
 
     void Update()
@@ -34,10 +34,10 @@ public class fakeGrab_script : MonoBehaviour
         {
             // The drop is tried at most once per enable, and only while the preview shows and the
             // real object does not.
-            if (Input.GetButton("yButton") && !linkedObj.GetComponent<Renderer>().isVisible && !flag)
+            if (Input.GetButton("yButton") && !linkedObj.GetComponent<Renderer>().isVisible && !dropTried)
             {
                 checkFall();
-                flag = true;
+                dropTried = true;
             }
         }
     }
@@ -59,8 +59,8 @@ public class fakeGrab_script : MonoBehaviour
 
     bool onGround()
     {
-        bool val1 = Physics.Linecast(transform.position, new Vector3(transform.position.x, transform.position.y - 5, transform.position.z), 1 << 8);
-        if (val1)
+        bool hit = Physics.Linecast(transform.position, new Vector3(transform.position.x, transform.position.y - 5, transform.position.z), 1 << 8);
+        if (hit)
             return true;
         else
             return false;

@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 
 public class ghostMaster_script : MonoBehaviour
 {
-    private GameObject p;
+    private GameObject player;
 
     private Vector3 up;
     private Vector3 right;
@@ -13,8 +13,8 @@ public class ghostMaster_script : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        p = GameObject.Find("Player");
-        transform.position = p.transform.position;
+        player = GameObject.Find("Player");
+        transform.position = player.transform.position;
 
         // In Level_7 the ghosts are destroyed; Destroy takes effect after the frame, so
         // placeGhosts still finds the children.
@@ -33,7 +33,7 @@ public class ghostMaster_script : MonoBehaviour
 
     void FixedUpdate()
     {
-        transform.position = p.transform.position;
+        transform.position = player.transform.position;
     }
 
     void placeGhosts()

@@ -6,7 +6,7 @@ public class healthBar_script : MonoBehaviour {
 
 	public int health = 100;
 
-	private Transform p;
+	private Transform player;
 	private SpriteRenderer sr;
 	private SpriteRenderer srChild;
 
@@ -21,7 +21,7 @@ public class healthBar_script : MonoBehaviour {
 		if (PlayerPrefs.GetInt ("player_health") != 0) {
 			health = PlayerPrefs.GetInt ("player_health");
 		}
-		p = GameObject.Find ("Player").transform;
+		player = GameObject.Find ("Player").transform;
 
 		sr = GetComponent<SpriteRenderer> ();
 		srChild = transform.GetChild (0).GetComponent<SpriteRenderer> ();
@@ -51,14 +51,14 @@ public class healthBar_script : MonoBehaviour {
 				StartCoroutine (fade ());
 			}
 
-			Vector3 newPos = p.transform.position;
+			Vector3 newPos = player.transform.position;
 			newPos.y += 4.5f;
 			transform.position = newPos;
 
 			//kill Player
 			if (health <= 0) {
 				health = 0;
-				p.SendMessage ("playDeadAnimation");
+				player.SendMessage ("playDeadAnimation");
 				sceneData.playerDead = true;
 
 				if (SceneManager.GetActiveScene().buildIndex == 6) {

@@ -12,8 +12,8 @@ public class particleArrow_script : MonoBehaviour {
 	
 		r = GetComponent<SpriteRenderer> ();
 		// The starting size is random per arrow, so particles differ.
-		float r1 = Random.Range (0.002f, 0.3f);
-		transform.localScale = new Vector3 (r1, r1, r1);
+		float scale = Random.Range (0.002f, 0.3f);
+		transform.localScale = new Vector3 (scale, scale, scale);
 		upSpeed = Random.Range (0.005f, 0.05f);
 		fadeSpeed = Random.Range (0.0001f, 0.001f);
 		decScale = Random.Range (0.9f, 0.95f);

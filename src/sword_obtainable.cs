@@ -3,7 +3,7 @@ using UnityEngine;
 public class sword_obtainable : MonoBehaviour
 {
     private bool triggered;
-    private bool flag;
+    private bool beamHandedOver;
     public GameObject socle;
 
     private GameObject lightBeam;
@@ -27,11 +27,11 @@ public class sword_obtainable : MonoBehaviour
 
     void FixedUpdate()
     {
-        // flag makes this hand-off to the beam happen only once.
-        if (sceneData.currentIndexPath == 3 && !flag)
+        // beamHandedOver makes this hand-off to the beam happen only once.
+        if (sceneData.currentIndexPath == 3 && !beamHandedOver)
         {
             lightBeam.GetComponent<moveLight_script>().followingTarget = true;
-            flag = true;
+            beamHandedOver = true;
         }
 
         // Bobbing height comes straight from PingPong, so it moves between y 0 and 3 in world
