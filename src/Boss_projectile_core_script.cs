@@ -64,8 +64,8 @@ public class Boss_projectile_core_script : MonoBehaviour {
 
     void replaceOnScreen() {
         Camera cam = Camera.main;
-        float ry = Screen.height;
-        float rx = Screen.width;
+        float screenH = Screen.height;
+        float screenW = Screen.width;
 
         float height = cam.orthographicSize * 2;
         float width = height * cam.aspect;
@@ -76,13 +76,13 @@ public class Boss_projectile_core_script : MonoBehaviour {
 
         float offsetX = PlayerPrefs.GetFloat("xOffSet");
 
-        if (screenPoint.x > rx - offsetX) {
+        if (screenPoint.x > screenW - offsetX) {
             finalPos.x -= width;
         } else if (screenPoint.x < 0 + offsetX) {
             finalPos.x += width;
         }
 
-        if (screenPoint.y > ry) {
+        if (screenPoint.y > screenH) {
             finalPos.z -= height * 2;
         } else if (screenPoint.y < 0) {
             finalPos.z += height * 2;
@@ -94,18 +94,18 @@ public class Boss_projectile_core_script : MonoBehaviour {
     /// <summary>
     /// Stops any running move first so only one coroutine drives the projectile.
     /// </summary>
-    public void initMove(Vector3 _dir = new Vector3(), int _speed = 0, bool _initWhileMoving = false, bool initionDisabled = false) {
+    public void initMove(Vector3 _dir = new Vector3(), int _speed = 0, bool _initWhileMoving = false, bool initDisabled = false) {
         if (movingCoroutine != null) {
             StopCoroutine(movingCoroutine);
             movingCoroutine = null;
         }
 
-        movingCoroutine = move(_dir, _speed, _initWhileMoving, initionDisabled);
+        movingCoroutine = move(_dir, _speed, _initWhileMoving, initDisabled);
 
         StartCoroutine(movingCoroutine);
     }
 
-    IEnumerator move(Vector3 _dir = new Vector3(), int _speed = 0, bool _initWhileMoving = false, bool initionDisabled = false) {
+    IEnumerator move(Vector3 _dir = new Vector3(), int _speed = 0, bool _initWhileMoving = false, bool initDisabled = false) {
 
         Vector3 offSet;
 
@@ -138,7 +138,7 @@ public class Boss_projectile_core_script : MonoBehaviour {
             transform.position += transform.forward * speed * Time.deltaTime * 33;
             speed = Mathf.Lerp(speed, 0, 8 * Time.deltaTime);
 
-            if (_initWhileMoving && !initionDisabled) {
+            if (_initWhileMoving && !initDisabled) {
                 initSpikes();
             }
 
@@ -157,7 +157,7 @@ public class Boss_projectile_core_script : MonoBehaviour {
         // 6 frames of spikes. Reaching 0.1 takes about 2.3 s, then 2 s more before deactivating.
         while (progress > 0.1f) {
 
-            if (progress > 0.9f && !initionDisabled) {
+            if (progress > 0.9f && !initDisabled) {
                 initSpikes();
             }
 
@@ -212,8 +212,6 @@ public class Boss_projectile_core_script : MonoBehaviour {
                 float range = 5;
 
                 Vector3 initPos = new Vector3(transform.position.x + Random.Range(-range, range), 0.1f, transform.position.z + Random.Range(-range, range));
-                Quaternion dir = transform.rotation;
-
                 GameObject inst = Instantiate(spike, initPos, transform.rotation);
                 inst.transform.localScale *= Random.Range(0.9f, 1.8f);
                 inst.transform.localScale = new Vector3(inst.transform.localScale.x, inst.transform.localScale.y * Random.Range(.5f, 1.1f), inst.transform.localScale.z);

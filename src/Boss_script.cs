@@ -149,8 +149,7 @@ public class Boss_script : MonoBehaviour
 				{
 					anim.Play("Boss_cursingPlayer");
 					GameObject.Find("Boss_sound").SendMessage("startSwitchSoundToCurse");
-					Vector3 targetPos = new Vector3();
-					facePlayer(targetPos);
+					facePlayer();
 					playerCursed = true;
 					fightStep = 1;
 
@@ -182,7 +181,7 @@ public class Boss_script : MonoBehaviour
 		if(Time.timeScale == 1)
 		{
 			currentState = anim.GetCurrentAnimatorStateInfo(0).fullPathHash;
-			targetDir = new Vector3(sceneData.playerPos.x, transform.position.y, sceneData.playerPos.z) - new Vector3(transform.position.x, transform.position.y, transform.position.z);
+			targetDir = new Vector3(sceneData.playerPos.x, transform.position.y, sceneData.playerPos.z) - transform.position;
 	    angle = Vector3.Angle(targetDir, transform.forward);
 
 			distance = Vector3.Distance(transform.position, new Vector3(sceneData.playerPos.x, transform.position.y, sceneData.playerPos.z));
@@ -237,8 +236,7 @@ public class Boss_script : MonoBehaviour
 				}
 				else if(anim.GetInteger("state") == 0 && isTurningOver == false)
 				{
-					Vector3 targetPos = new Vector3();
-					facePlayer(targetPos);
+					facePlayer();
 
 					// Cooldowns count frames, not seconds, so their real length depends on frame
 					// rate.
@@ -274,16 +272,14 @@ public class Boss_script : MonoBehaviour
 						// fire even within the first 100 frames of play.
 						if(Time.frameCount - attack3_Cooldown_timer > 100 || attack3_Cooldown_timer == 0)
 						{
-							Vector3 targetPos = new Vector3();
-							facePlayer(targetPos);
+							facePlayer();
 							anim.Play("Boss_attack3");
 							attack3_Cooldown_timer = Time.frameCount;
 							anim.SetInteger("state", 0);
 						}
 						else
 						{
-							Vector3 targetPos = new Vector3();
-							facePlayer(targetPos);
+							facePlayer();
 							if(distance < 15)
 							{
 								attack();
@@ -296,7 +292,6 @@ public class Boss_script : MonoBehaviour
 			{
 				if(waitEndOfDamageIsRunning == false)
 				{
-					Vector3 targetPos = new Vector3();
 					if(sceneData.playerHasCrossedScreen == true && Time.frameCount - attack2_Cooldown_timer > 300)
 					{
 						anim.Play("Boss_attack2");
@@ -304,7 +299,7 @@ public class Boss_script : MonoBehaviour
 					}
 					else
 					{
-						facePlayer(targetPos);
+						facePlayer();
 						if(distance < 25 && angle < 80 && Time.frameCount - attack0_Cooldown_timer > 150)
 						{
 							attack();
@@ -388,8 +383,7 @@ public class Boss_script : MonoBehaviour
 		}
 		else if(currentState == attackState_2)
 		{
-			Vector3 targetPos = new Vector3();
-			facePlayer(targetPos);
+			facePlayer();
 		}
 		else if(currentState == attackState_3)
 		{
@@ -477,8 +471,7 @@ public class Boss_script : MonoBehaviour
 		}
 
     Vector3 _targetDir = _targetPos - transform.position;
-    // Callers pass new Vector3(), which equals Vector3.zero, to use the flattened player direction
-    // cached in Update.
+    // A zero _targetPos, the default, uses the flattened player direction cached in Update.
     if(_targetPos == Vector3.zero)
     {
 			_targetDir = targetDir;
@@ -522,11 +515,11 @@ public class Boss_script : MonoBehaviour
 		if(Time.frameCount%1 == 0)
 	  {
       float offsetInitSpikePos = 5;
-	    Vector3 randomRange = new Vector3(transform.position.x + Random.Range(-offsetInitSpikePos, offsetInitSpikePos), 0.1f, transform.position.z + Random.Range(-offsetInitSpikePos, offsetInitSpikePos));
+	    Vector3 spikePos = new Vector3(transform.position.x + Random.Range(-offsetInitSpikePos, offsetInitSpikePos), 0.1f, transform.position.z + Random.Range(-offsetInitSpikePos, offsetInitSpikePos));
 	    // The net shift is 1.5 * forward, so spikes spawn around a point 1.5 units behind the
 	    // boss.
-	    randomRange -= transform.forward * 2 - transform.forward * 0.5f;
-	    GameObject new_spike = Instantiate(spike, randomRange, transform.rotation);
+	    spikePos -= transform.forward * 2 - transform.forward * 0.5f;
+	    GameObject new_spike = Instantiate(spike, spikePos, transform.rotation);
 	    new_spike.transform.parent = spikeParent;
 	    new_spike.transform.localScale *= Random.Range(0.9f, 1.8f);
 	    new_spike.transform.localScale = new Vector3(new_spike.transform.localScale.x, new_spike.transform.localScale.y * Random.Range(0.5f, 1.1f), new_spike.transform.localScale.z);
@@ -570,8 +563,7 @@ public class Boss_script : MonoBehaviour
     {
       if(angle < 50)
       {
-        Vector3 targetPos = new Vector3();
-        facePlayer(targetPos);
+        facePlayer();
         rushing_targetPos = checkIfTargetIsOnScreen(new Vector3(sceneData.playerPos.x, transform.position.y, sceneData.playerPos.z));
       }
 			else if(SceneManager.GetActiveScene().name != "Level_7")
@@ -582,8 +574,7 @@ public class Boss_script : MonoBehaviour
 			}
       else
       {
-        Vector3 targetPos = new Vector3();
-        facePlayer(targetPos);
+        facePlayer();
         rushing_targetPos = checkIfTargetIsOnScreen(new Vector3(sceneData.playerPos.x, transform.position.y, sceneData.playerPos.z));
       }
 
@@ -618,8 +609,7 @@ public class Boss_script : MonoBehaviour
 
     // The length of the last frame's step seeds attackSpeed, so the follow-up lunge carries the
     // charge's momentum.
-    float speed = Vector3.Distance(transform.position, previousPos) * 1;
-    attackSpeed = speed;
+    attackSpeed = Vector3.Distance(transform.position, previousPos);
 
     attack();
     stop = true;
@@ -676,7 +666,7 @@ public class Boss_script : MonoBehaviour
     }
 
     anim.SetInteger("state", 0);
-    Vector3 turningOver_targetDir = new Vector3(sceneData.playerPos.x, transform.position.y, sceneData.playerPos.z) - new Vector3(transform.position.x, transform.position.y, transform.position.z);
+    Vector3 turningOver_targetDir = new Vector3(sceneData.playerPos.x, transform.position.y, sceneData.playerPos.z) - transform.position;
     Vector3 turningOver_targetPos = new Vector3(sceneData.playerPos.x, transform.position.y, sceneData.playerPos.z) - transform.position;
     Quaternion turningOver_targetRotation = Quaternion.LookRotation(turningOver_targetPos);
     float turningOver_angle = Vector3.Angle(turningOver_targetDir, transform.forward);
@@ -790,8 +780,7 @@ public class Boss_script : MonoBehaviour
 
     while(angle > 30)
     {
-			Vector3 targetPos = new Vector3();
-			facePlayer(targetPos);
+			facePlayer();
       yield return null;
     }
   }
@@ -803,7 +792,7 @@ public class Boss_script : MonoBehaviour
 			StartCoroutine(Emit_hit_Particles());
 			mainCamera.SendMessage("setQuake", 0.2f);
 			mainCamera.SendMessage("setIntensity", 1f);
-			transform.position = new Vector3();
+			transform.position = Vector3.zero;
 		}
 	}
 
@@ -849,8 +838,7 @@ public class Boss_script : MonoBehaviour
 				player.GetComponent<player_move_script>().lookAtTarget = transform.position;
 				if(Time.frameCount - walkingTimer > 110)
 				{
-					Vector3 targetPos = new Vector3();
-					facePlayer(targetPos);
+					facePlayer();
 					if(playerSpeed > 0 )
 					{
 						playerSpeed -= 0.00125f * 5;

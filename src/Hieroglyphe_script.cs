@@ -95,12 +95,12 @@ public class Hieroglyphe_script : MonoBehaviour {
 
         for (int i = 0; i < textArr.Length; i++) {
 
-            bool flag = false;
+            bool wrapped = false;
 
             if (i % lineLength == 0 && i != 0) {
                 initPos += Vector3.down * 2;
                 initPos = new Vector3(xPos, initPos.y, initPos.z);
-                flag = true;
+                wrapped = true;
             }
             // Letters index sprites by their offset from 'a', so only letters inside the sprites
             // array are valid. A space advances the cursor except right after a wrap, so wrapped
@@ -109,7 +109,7 @@ public class Hieroglyphe_script : MonoBehaviour {
                 createChar(textArr[i] - 'a');
                 initPos += Vector3.right * space;
             } else
-            if (!flag)
+            if (!wrapped)
                 initPos += Vector3.right * space;
         }
 
@@ -198,7 +198,7 @@ public class Hieroglyphe_script : MonoBehaviour {
             }
         }
 
-        charToDisplay = (int)Mathf.Clamp(charToDisplay, 0, transform.GetChild(0).childCount - 1);
+        charToDisplay = Mathf.Clamp(charToDisplay, 0, transform.GetChild(0).childCount - 1);
 
         alpha = Mathf.Clamp(alpha, 0, 1);
 
@@ -241,8 +241,8 @@ public class Hieroglyphe_script : MonoBehaviour {
             s.material.SetColor("_Color", new Color(0, 0, 0, alpha - 0.05f));
 
         // The emission is kept between 0.1 and 0.5 so the pedestal never goes fully dark.
-        float temp = Mathf.Clamp(alpha, 0.1f, 0.5f);
-        socleTxtRenderer.material.SetColor("_EmissionColor", new Color(temp, temp, temp));
+        float emission = Mathf.Clamp(alpha, 0.1f, 0.5f);
+        socleTxtRenderer.material.SetColor("_EmissionColor", new Color(emission, emission, emission));
 
 
         frame.GetComponent<SpriteRenderer>().material.SetColor("_Color", new Color(0, 0, 0, alpha / 2));
@@ -250,23 +250,20 @@ public class Hieroglyphe_script : MonoBehaviour {
     }
 
     void createChar(int i) {
-        // _tmp refers to _char itself, so the sprite is set on the source before each pair is
-        // cloned.
-        GameObject _tmp = _char;
+        // The sprite is set on _char itself before each pair is cloned.
+        _char.GetComponent<SpriteRenderer>().sprite = sprites[i];
 
-        _tmp.GetComponent<SpriteRenderer>().sprite = sprites[i];
-
-        GameObject g = (GameObject)Instantiate(_tmp, initPos, Quaternion.Euler(45, 0, 0));
-        g.gameObject.name = i.ToString();
-        g.gameObject.layer = 30;
+        GameObject g = Instantiate(_char, initPos, Quaternion.Euler(45, 0, 0));
+        g.name = i.ToString();
+        g.layer = 30;
         g.transform.parent = transform.GetChild(0);
         // Both copies start inactive; FixedUpdate activates them in order.
-        g.gameObject.SetActive(false);
+        g.SetActive(false);
 
-        GameObject l = (GameObject)Instantiate(_tmp, initPos, Quaternion.Euler(45, 0, 0));
-        l.gameObject.layer = 29;
+        GameObject l = Instantiate(_char, initPos, Quaternion.Euler(45, 0, 0));
+        l.layer = 29;
         l.transform.parent = transform.GetChild(1);
-        l.gameObject.SetActive(false);
+        l.SetActive(false);
         l.GetComponent<SpriteRenderer>().material.SetColor("_Color", new Color(0, 0, 0, .5f));
     }
 

@@ -11,7 +11,7 @@ public class cloner_script : MonoBehaviour
 
     void Start()
     {
-        print(gameObject.gameObject.name);
+        print(gameObject.name);
     }
 
     void Update()
@@ -29,8 +29,7 @@ public class cloner_script : MonoBehaviour
         Vector3 scale = r.bounds.size;
 
 
-        // Axis 0 is Axis.x.
-        if (axis == 0)
+        if (axis == Axis.x)
         {
             offSet = scale.x;
         }
@@ -52,7 +51,7 @@ public class cloner_script : MonoBehaviour
 
             int offSetMult = i + 1;
 
-            if (axis == 0)
+            if (axis == Axis.x)
             {
                 pos.x += offSet * offSetMult;
             }

@@ -30,7 +30,7 @@ public class distortImpact_script : MonoBehaviour {
 
     void playImpact(float i)
     {
-        float f = (float)i;
+        float f = i;
         if(f > 110f)
         {
             f = 110f;

@@ -37,7 +37,7 @@ public class landingSmoke_script : MonoBehaviour
             // 100 from cube smokes gives 3.5.
             float f = Mathf.Clamp(intensity*0.05f, 0.8f, 3.5f);
             var main = smokesEmitters[i].main;
-            main.startSize = (ParticleSystem.MinMaxCurve)f;
+            main.startSize = f;
             smokesEmitters[i].Play();
             // Impact and quake messages are sent once per emitter, so each landing sends them
             // three times.

@@ -16,7 +16,7 @@ public class life_script : MonoBehaviour {
 	}
     void OnTriggerEnter(Collider coll)
     {
-        // 被玩家捡起
+        // Picked up by the player.
         if (coll.gameObject.name == "Player")
         {
             coll.gameObject.GetComponent<player_move_script>().setHealth(10,0,Vector3.zero,false);

@@ -87,10 +87,10 @@ public class moveLight_script : MonoBehaviour
             particleSystemPos = transform.GetChild(1);
 
             GameObject pathTransform = GameObject.Find("Path");
-            int pathChildlenCount = pathTransform.transform.childCount;
-            pathPos = new Transform[pathChildlenCount];
+            int pathChildrenCount = pathTransform.transform.childCount;
+            pathPos = new Transform[pathChildrenCount];
             // Waypoint order is the child order under "Path". Index n means the n-th child.
-            for (int teller = 0; teller < pathChildlenCount; teller++)
+            for (int teller = 0; teller < pathChildrenCount; teller++)
             {
                 pathPos[teller] = pathTransform.transform.GetChild(teller);
             }
@@ -278,15 +278,15 @@ public class moveLight_script : MonoBehaviour
                 return;
             }
 
-            Color lbc = lightBeamImpactRenderer.material.GetColor("_TintColor");
+            Color impactColor = lightBeamImpactRenderer.material.GetColor("_TintColor");
             // The impact fades in by 0.01 alpha per frame until it passes the alpha read in Awake.
-            if (lbc.a <= lightBeamStartColor.a)
+            if (impactColor.a <= lightBeamStartColor.a)
             {
 
 
-                lbc.a += 0.01f;
-                lightBeamImpactRenderer.material.SetColor("_TintColor", lbc);
-                lightBeamImpactRendererChild.material.SetColor("_TintColor", lbc);
+                impactColor.a += 0.01f;
+                lightBeamImpactRenderer.material.SetColor("_TintColor", impactColor);
+                lightBeamImpactRendererChild.material.SetColor("_TintColor", impactColor);
 
             }
 
@@ -423,7 +423,7 @@ public class moveLight_script : MonoBehaviour
 
         //setting lightbeam parent
         lightBeamMesh.transform.localPosition = new Vector3(offsetPosMagnify.x, lightBeamMesh.transform.localPosition.y, offsetPosMagnify.z);
-        impact.transform.transform.localPosition = new Vector3(offsetPosMagnify.x, impact.transform.localPosition.y, offsetPosMagnify.z);
+        impact.transform.localPosition = new Vector3(offsetPosMagnify.x, impact.transform.localPosition.y, offsetPosMagnify.z);
         particleSystemPos.transform.localPosition = new Vector3(offsetPosMagnify.x, particleSystemPos.transform.localPosition.y, offsetPosMagnify.z);
         lightBeamImpact.transform.localPosition = new Vector3(offsetPosMagnify.x, lightBeamImpact.transform.localPosition.y, offsetPosMagnify.z);
 

@@ -71,7 +71,7 @@ public class player_impact_script : MonoBehaviour
 
     void resetImpact()
     {
-		transform.localScale = new Vector3(1,1,1);
+		transform.localScale = Vector3.one;
         if (r != null)
         {
             Color c = r.material.GetColor("_TintColor");

@@ -11,7 +11,7 @@ public class player_move_script : MonoBehaviour {
 	public  float arrowSpeed;
 	
 	
-	private Vector3 startPos = new Vector3(0 , 0, 0);
+	private Vector3 startPos = Vector3.zero;
 	
 	[HideInInspector]
 	public Vector3 lookAtTarget;
@@ -1824,7 +1824,7 @@ public class player_move_script : MonoBehaviour {
 
 					// A contact normal with no x/z part is marked so movement() does not start a
 					// landing.
-					if(new Vector2(collision.contacts[0].normal.x, collision.contacts[0].normal.z) == new Vector2(0, 0)){
+					if(new Vector2(collision.contacts[0].normal.x, collision.contacts[0].normal.z) == Vector2.zero){
 						fallingForwardFlag = true;
 					}
 

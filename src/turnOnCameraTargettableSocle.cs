@@ -7,7 +7,7 @@ public class turnOnCameraTargettableSocle : MonoBehaviour
 {
     private Renderer r;
 
-    private Transform lb;
+    private Transform lightBeam;
     public GameObject smoke;
 
     private AudioSource audioSource;
@@ -18,8 +18,8 @@ public class turnOnCameraTargettableSocle : MonoBehaviour
     void Start()
     {
         r = transform.GetChild(0).GetComponent<Renderer>();
-        r.material.SetColor("_EmissionColor", new Color(0, 0, 0, 0));
-        lb = GameObject.Find("lightBeam").transform;
+        r.material.SetColor("_EmissionColor", Color.clear);
+        lightBeam = GameObject.Find("lightBeam").transform;
 
         audioSource = GetComponent<AudioSource>();
 
@@ -38,7 +38,7 @@ public class turnOnCameraTargettableSocle : MonoBehaviour
     void FixedUpdate()
     {
         Vector2 pos1 = new Vector2(this.transform.position.x, this.transform.position.z);
-        Vector2 pos2 = new Vector2(lb.transform.position.x, lb.transform.position.z);
+        Vector2 pos2 = new Vector2(lightBeam.transform.position.x, lightBeam.transform.position.z);
         if (pos1 != pos2)
         {
             // Only a fully lit pedestal fades out once the beam's x and z differ from its own.
