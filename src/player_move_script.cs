@@ -1600,9 +1600,9 @@ public class player_move_script : MonoBehaviour {
 		}
 		
 		if(landRaycast){
-			Vector3 landStartLair = new Vector3(this.transform.position.x, 0.18F, this.transform.position.z);
+			Vector3 landStartAir = new Vector3(this.transform.position.x, 0.18F, this.transform.position.z);
 			RaycastHit landAirRayHit;
-			bool landAirRay = Physics.Raycast(landStartLair, -Vector3.forward, out landAirRayHit, Mathf.Infinity, 1<<23);
+			bool landAirRay = Physics.Raycast(landStartAir, -Vector3.forward, out landAirRayHit, Mathf.Infinity, 1<<23);
 
 			shadowPlayer.position = new Vector3(this.transform.position.x, hitLand.point.y + 0.6F, hitLand.point.z - 3);
 	
