@@ -2325,8 +2325,9 @@ public class player_move_script : MonoBehaviour {
 			
 			}
 		
-		// Four vertical linecasts run from above the top ring (raised by 4 * cornerOffset.y) down to the
-		// bottom corners. They catch anything inside the box's footprint on the masked layers.
+		// Four vertical linecasts run from above the top ring (raised by 4 * cornerOffset.y) down
+		// to the bottom corners. They catch anything inside the box's footprint on the masked
+		// layers.
 		results[17] = Physics.Linecast(new Vector3(directions[12].x, directions[12].y + sizeDownCheck, directions[12].z), directions[0], layerMask);
 		results[18] = Physics.Linecast(new Vector3(directions[13].x, directions[13].y + sizeDownCheck, directions[13].z), directions[1], layerMask);
 		results[19] = Physics.Linecast(new Vector3(directions[14].x, directions[14].y + sizeDownCheck, directions[14].z), directions[2], layerMask);
